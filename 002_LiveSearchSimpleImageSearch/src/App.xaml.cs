@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
-using System.Runtime.InteropServices.Automation;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Browser;
 using LiveSearch_SimpleImageSearch.View;

@@ -6,7 +6,7 @@ namespace MashupImageSearch
     /// Holds the five application commands as static properties so views and the view model share
     /// the same command instances.
     /// </summary>
-    public class SearchCommands : Commands
+    public class SearchCommands : ZenvoVo.CommandPattern.Commands
     {
         public static SearchCommands Current { get; set; }
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Collections.Generic;
-using System.Windows.Documents;
 using System.Net;
 using System;
 using ZenvoVo.Controls;

@@ -9,17 +9,6 @@ using System.Xml.Linq;
 namespace MashupImageSearch.Model
 {
     /// <summary>
-    /// One search result: Url is the large image, Link the source page.
-    /// </summary>
-    public class Photo
-    {
-        public string Title { get; set; }
-        public string Url { get;set;}
-        public string ThumbnailUrl { get; set; }
-        public string Link { get; set; }
-    }
-
-    /// <summary>
     /// Searches Live Search images, keeping only results whose thumbnails are JPEG or PNG.
     /// </summary>
     public class LivePhotoService : PhotoServiceBase
