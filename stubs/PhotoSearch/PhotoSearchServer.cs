@@ -19,7 +19,7 @@ namespace PhotoSearch
 {
     public class CatalogPhoto
     {
-        public string Id, Title, Owner, ThumbnailFormat;
+        public string Id, Title, Owner, ThumbnailFormat, Page;
         public string[] Tags;
 
         public bool Matches(string keyword)
@@ -33,13 +33,15 @@ namespace PhotoSearch
     {
         private static readonly byte[] BlankGif = Convert.FromBase64String("R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==");
         private const int LargeImageBytes = 256 * 1024;
+        private const int ChunkBytes = 16 * 1024;
+        private const int ChunkPause = 40;
         private readonly TcpListener _listener;
         private readonly List<CatalogPhoto> _catalog;
 
         public PhotoSearchServer(int port, string catalogPath)
         {
             _catalog = File.ReadAllLines(catalogPath).Where(l => l.Length > 0 && !l.StartsWith("#")).Select(l => l.Split('\t'))
-                .Select(f => new CatalogPhoto { Id = f[0], Title = f[1], Tags = f[2].Split(' '), Owner = f[3], ThumbnailFormat = f[4] }).ToList();
+                .Select(f => new CatalogPhoto { Id = f[0], Title = f[1], Tags = f[2].Split(' '), Owner = f[3], ThumbnailFormat = f[4], Page = f.Length > 5 ? f[5] : null }).ToList();
             _listener = new TcpListener(IPAddress.Loopback, port);
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
@@ -66,6 +68,12 @@ namespace PhotoSearch
 
         private void Serve(TcpClient client)
         {
+            try { Answer(client); }
+            catch (IOException) { } // the client went away before the answer was sent
+        }
+
+        private void Answer(TcpClient client)
+        {
             using (client)
             using (NetworkStream stream = client.GetStream())
             {
@@ -89,7 +97,12 @@ namespace PhotoSearch
                 string head = string.Format("HTTP/1.1 {0} {1}\r\nContent-Type: {2}\r\nContent-Length: {3}\r\nConnection: close\r\n\r\n", status, status == 200 ? "OK" : "Not Found", contentType, body.Length);
                 byte[] headBytes = Encoding.ASCII.GetBytes(head);
                 stream.Write(headBytes, 0, headBytes.Length);
-                stream.Write(body, 0, body.Length);
+                // Large bodies go out in paced chunks, as over a slow line, so a download reports its progress.
+                for (int sent = 0; sent < body.Length; sent += ChunkBytes)
+                {
+                    if (sent > 0) Thread.Sleep(ChunkPause);
+                    stream.Write(body, sent, Math.Min(ChunkBytes, body.Length - sent));
+                }
             }
         }
 
@@ -132,6 +145,11 @@ namespace PhotoSearch
             return string.Format("http://{0}/images/{1}{2}.{3}", host, photo.Id, thumbnail ? "_t" : "", thumbnail ? photo.ThumbnailFormat : "jpg");
         }
 
+        private static string SourcePage(string host, CatalogPhoto photo)
+        {
+            return photo.Page ?? "http://" + host + "/pages/" + photo.Id;
+        }
+
         private XDocument Live(string keyword, int offset, int count)
         {
             XNamespace mms = "http://schemas.microsoft.com/LiveSearch/2008/04/XML/multimedia";
@@ -141,7 +159,7 @@ namespace PhotoSearch
                     Page(keyword, offset, count).Select(p => new XElement(mms + "ImageResult",
                         new XElement(mms + "Title", p.Title),
                         new XElement(mms + "MediaUrl", ImageUrl(host, p, false)),
-                        new XElement(mms + "Url", "http://" + host + "/pages/" + p.Id),
+                        new XElement(mms + "Url", SourcePage(host, p)),
                         new XElement(mms + "Thumbnail",
                             new XElement(mms + "Url", ImageUrl(host, p, true)),
                             new XElement(mms + "ContentType", "image/" + (p.ThumbnailFormat == "jpg" ? "jpeg" : p.ThumbnailFormat)))))))));
@@ -162,7 +180,7 @@ namespace PhotoSearch
             return new XDocument(new XElement("channel",
                 Page(keyword, (page - 1) * result, result).Select(p => new XElement("item",
                     new XElement("title", p.Title),
-                    new XElement("link", "http://" + host + "/pages/" + p.Id),
+                    new XElement("link", SourcePage(host, p)),
                     new XElement("image", ImageUrl(host, p, false)),
                     new XElement("thumbnail", ImageUrl(host, p, true))))));
         }

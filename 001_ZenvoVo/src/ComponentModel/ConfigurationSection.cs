@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
 using ZenvoVo.XmlSerializer;
+using ZenvoVo.Utility;
 
 namespace ZenvoVo.ComponentModel
 {
@@ -17,7 +18,7 @@ namespace ZenvoVo.ComponentModel
 
         protected internal virtual void DeserializeSection(XElement section)
         {
-            XmlSerializer.XmlSerializer.Deserialize(section, GetType());
+            XmlSerializer.XmlSerializer.Deserialize(section, GetType()).CopyAllProperties(this);
         }
 
         /// <summary>

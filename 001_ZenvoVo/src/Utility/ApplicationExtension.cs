@@ -21,13 +21,12 @@ namespace ZenvoVo.Utility
         private static void UpdateRootPanel(Application target)
         {
             DependencyObject root = target.RootVisual;
-            for (int i = 1; i < VisualTreeHelper.GetChildrenCount(root); i++)
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(root); i++)
             {
                 DependencyObject o = VisualTreeHelper.GetChild(root, i);
                 if (o is Panel)
                     _rootPanel = o as Panel;
             }
-            _rootPanel = null;
         }
 
 
