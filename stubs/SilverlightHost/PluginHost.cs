@@ -16,6 +16,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ZenvoVo.Tests")]
+
 namespace SilverlightHost
 {
     public class PluginHost
@@ -46,7 +48,7 @@ namespace SilverlightHost
         }
 
         /// <summary>The plug-in's object element, its params and its install prompt.</summary>
-        private static HtmlElement CreateObjectElement(string name, string initParams)
+        internal static HtmlElement CreateObjectElement(string name, string initParams)
         {
             HtmlElement plugin = new HtmlElement("object");
             plugin.SetAttribute("id", "silverlightControl");

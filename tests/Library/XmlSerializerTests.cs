@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using Xunit;
+using ZenvoVo.XmlSerializer;
+
+namespace ZenvoVo.Tests.Library
+{
+    public enum Mood { Calm, [XmlEnum("very-happy")] Happy }
+
+    [XmlInclude(typeof(Dog))]
+    public class Animal
+    {
+        [XmlAttribute("name")]
+        public string Name { get; set; }
+    }
+
+    public class Dog : Animal
+    {
+        public int Age { get; set; }
+    }
+
+    public class Zoo
+    {
+        [XmlAttribute]
+        public string City { get; set; }
+        public Mood Mood { get; set; }
+        [XmlArrayItem("Animal", typeof(Animal)), XmlArrayItem("Dog", typeof(Dog))]
+        public List<Animal> Animals { get; set; }
+        [XmlIgnore]
+        public string Secret { get; set; }
+    }
+
+    public class XmlSerializerTests
+    {
+        private static XElement Parse(string xml) { return XElement.Parse(xml.TrimStart('\uFEFF')); }
+
+        [Fact]
+        public void L2_an_object_goes_to_XML_and_back()
+        {
+            Zoo zoo = new Zoo { City = "Seoul", Mood = Mood.Happy, Secret = "key", Animals = new List<Animal> { new Animal { Name = "Nabi" }, new Dog { Name = "Rex", Age = 3 } } };
+
+            XElement xml = Parse(zoo.SerializeToXml());
+            Zoo back = xml.Deserialize<Zoo>();
+
+            Assert.Equal("Seoul", (string)xml.Attribute("City"));
+            Assert.Equal("very-happy", (string)xml.Element("Mood"));
+            Assert.Null(xml.Element("Secret"));
+            Assert.Equal(new[] { "Animal", "Dog" }, xml.Element("Animals").Elements().Select(e => e.Name.LocalName));
+            Assert.Equal("Seoul", back.City);
+            Assert.Equal(Mood.Happy, back.Mood);
+            Assert.Null(back.Secret);
+            Assert.Equal(new[] { "Nabi", "Rex" }, back.Animals.Select(a => a.Name));
+            Assert.Equal(3, ((Dog)back.Animals[1]).Age);
+        }
+
+        [Fact]
+        public void An_element_of_an_included_type_gives_that_type_and_an_unknown_element_gives_null()
+        {
+            Assert.Equal(5, ((Dog)Parse(new Dog { Name = "Bo", Age = 5 }.SerializeToXml()).Deserialize<Animal>()).Age);
+            Assert.Null(XElement.Parse("<Cat name=\"Nabi\"/>").Deserialize<Animal>());
+        }
+
+        [Fact]
+        public void An_enum_reads_its_field_name_as_well_as_its_XmlEnum_name_and_a_root_name_can_be_given()
+        {
+            Assert.Equal(Mood.Happy, XElement.Parse("<Mood>Happy</Mood>").Deserialize<Mood>());
+            Assert.Equal(Mood.Happy, XElement.Parse("<Mood>very-happy</Mood>").Deserialize<Mood>());
+            Assert.Equal("Pet", Parse(new Animal { Name = "Nabi" }.SerializeToXml("Pet")).Name.LocalName);
+        }
+    }
+}
