@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ZenvoVo.Tests
+{
+    /// <summary>The rules that the apps' jobs rest on: the services' paging, the empty keyword, the URLs that 003 opens.</summary>
+    public class AppRuleTests
+    {
+        private static string[] Shows(string output)
+        {
+            return output.Split(new[] { "ImageSearchVIew" }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        private static int Thumbnails(string show)
+        {
+            return show.Split('\n').Count(l => l.Contains("Image Source=") && !l.Contains("imgLarge"));
+        }
+
+        [Theory]
+        [InlineData(AppSession.Simple)]
+        [InlineData(AppSession.Mashup)]
+        public void Flickr_Daum_and_Naver_page_through_every_match(string app)
+        {
+            const string twoPages = "type txtKeyword cat; click btnSearch; wait 1500; click btnSearch; wait 1500; show; ";
+            string[] shows = Shows(AppSession.Run(app, "select comboService 1; " + twoPages + "select comboService 2; " + twoPages + "select comboService 3; " + twoPages));
+
+            Assert.Equal(28, Thumbnails(shows[0]));
+            // Daum leaves out the three GIF thumbnails.
+            Assert.Equal(25, Thumbnails(shows[1]));
+            Assert.Equal(28, Thumbnails(shows[2]));
+            Assert.Equal(28, Regex.Matches(shows[2], @"Source=http://openapi\.naver\.com/images/10\d\d_t\.").Count);
+        }
+
+        [Theory]
+        [InlineData(AppSession.Simple)]
+        [InlineData(AppSession.Mashup)]
+        public void An_empty_keyword_finds_nothing_and_Live_Search_does_not_even_ask(string app)
+        {
+            string[] shows = Shows(AppSession.Run(app, "type txtKeyword; select comboService 3; click btnSearch; wait 1000; show; select comboService 0; click btnSearch; wait 1000; show"));
+
+            Assert.DoesNotContain("IsEnabled=False", shows[0]);
+            Assert.Equal(0, Thumbnails(shows[0]));
+            Assert.Contains("btnSearch Content=\"검색\" IsEnabled=False", shows[1]);
+            Assert.DoesNotContain("eval:", string.Concat(shows));
+        }
+
+        [Fact]
+        public void Mashup_opens_no_source_page_that_is_not_http()
+        {
+            string output = AppSession.Run(AppSession.Mashup, "type txtKeyword cat; click btnSearch; wait 1500; click photoStack 0 lnkSource; show");
+
+            Assert.Contains("lnkSource Content=\"Siamese cat\"", output);
+            Assert.DoesNotContain("navigate:", output);
+            Assert.DoesNotContain("eval:", output);
+        }
+    }
+}
