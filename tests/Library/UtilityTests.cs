@@ -102,7 +102,8 @@ namespace ZenvoVo.Tests.Library
         [Fact]
         public void L15_the_transform_group_is_kept_in_order_and_the_origin_moves_without_a_jump()
         {
-            TextBlock element = new TextBlock { Width = 100, Height = 50, RenderTransform = new RotateTransform { Angle = 30 } };
+            RotateTransform rotate = new RotateTransform();
+            TextBlock element = new TextBlock { Width = 100, Height = 50, RenderTransform = rotate };
             ScaleTransform scale = element.GetScaleTransform();
             scale.ScaleX = scale.ScaleY = 2;
 
@@ -110,7 +111,7 @@ namespace ZenvoVo.Tests.Library
             TransformGroup group = element.GetTransfromGroupWithValue();
 
             Assert.Equal(new[] { typeof(ScaleTransform), typeof(SkewTransform), typeof(RotateTransform), typeof(TranslateTransform) }, group.Children.Select(t => t.GetType()));
-            Assert.Equal(30, element.GetRotateTransform().Angle);
+            Assert.Same(rotate, element.GetRotateTransform());
             Assert.Equal(50, scale.CenterX);
             Assert.Equal(50, element.GetTranslateTransform().X);
             Assert.Equal(20, element.GetTranslateTransform().Y);

@@ -53,7 +53,7 @@ namespace System.Windows.Browser
 
         internal HtmlElement(string tagName) { TagName = tagName; Children = new List<ScriptObject>(); }
 
-        public string TagName { get; private set; }
+        internal string TagName { get; private set; }
         public IList<ScriptObject> Children { get; private set; }
 
         /// <summary>Markup written after the children (the plug-in's install prompt).</summary>

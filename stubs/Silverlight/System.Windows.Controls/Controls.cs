@@ -214,7 +214,7 @@ namespace System.Windows.Controls.Primitives
 
         public event SelectionChangedEventHandler SelectionChanged;
 
-        public object SelectedItem { get { return _selectedIndex < 0 ? null : CurrentItems[_selectedIndex]; } }
+        private object SelectedItem { get { return _selectedIndex < 0 ? null : CurrentItems[_selectedIndex]; } }
 
         public int SelectedIndex
         {
@@ -236,7 +236,6 @@ namespace System.Windows.Controls.Primitives
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(RangeBase), null);
         public double Value { get { return (double)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
-        public double Maximum { get; set; } = 100;
     }
 
     [ContentProperty("Child")]

@@ -24,10 +24,9 @@ namespace System.Windows.Media.Imaging
             client.DownloadDataAsync(uriSource);
         }
 
-        public Uri UriSource { get; private set; }
+        internal Uri UriSource { get; private set; }
         public event EventHandler<DownloadProgressEventArgs> DownloadProgress;
         public event EventHandler<ExceptionRoutedEventArgs> ImageFailed;
-        public event EventHandler<RoutedEventArgs> ImageOpened;
 
         private int _progress = -1;
 
@@ -47,7 +46,6 @@ namespace System.Windows.Media.Imaging
                 return;
             }
             Progress(100);
-            if (ImageOpened != null) ImageOpened(this, new RoutedEventArgs { OriginalSource = this });
         }
     }
 }

@@ -46,16 +46,9 @@ namespace System.Windows.Media
         public double CenterY { get; set; }
     }
 
-    public class SkewTransform : Transform
-    {
-        public double AngleX { get; set; }
-        public double AngleY { get; set; }
-    }
+    public class SkewTransform : Transform { }
 
-    public class RotateTransform : Transform
-    {
-        public double Angle { get; set; }
-    }
+    public class RotateTransform : Transform { }
 
     public class TranslateTransform : Transform
     {

@@ -34,13 +34,6 @@ namespace System.Windows.Threading
             }
         }
 
-        public void BeginInvoke(Delegate d, params object[] args)
-        {
-            BeginInvoke(() => d.DynamicInvoke(args));
-        }
-
-        public bool CheckAccess() { return SynchronizationContext.Current == _context; }
-
         /// <summary>Runs a at the loop's time due, unless cancel is set by then.</summary>
         internal object Schedule(TimeSpan due, Action a)
         {
@@ -132,19 +125,19 @@ namespace System.Windows.Threading
         private object _entry;
 
         public TimeSpan Interval { get; set; }
-        public bool IsEnabled { get; private set; }
+        private bool _enabled;
         public event EventHandler Tick;
 
         public void Start()
         {
             Stop();
-            IsEnabled = true;
+            _enabled = true;
             Schedule();
         }
 
         public void Stop()
         {
-            IsEnabled = false;
+            _enabled = false;
             Deployment.Current.Dispatcher.Cancel(_entry);
             _entry = null;
         }
@@ -154,7 +147,7 @@ namespace System.Windows.Threading
             _entry = Deployment.Current.Dispatcher.Schedule(Interval, () =>
             {
                 _entry = null;
-                if (!IsEnabled) return;
+                if (!_enabled) return;
                 Schedule();
                 if (Tick != null) Tick(this, EventArgs.Empty);
             });

@@ -80,23 +80,20 @@ namespace System.Windows
         }
     }
 
-    public class Deployment : DependencyObject
+    public class Deployment
     {
         private static Deployment _current;
         private readonly Dispatcher _dispatcher = new Dispatcher();
 
         public static Deployment Current { get { return _current ?? (_current = new Deployment()); } }
-        public new Dispatcher Dispatcher { get { return _dispatcher; } }
+        public Dispatcher Dispatcher { get { return _dispatcher; } }
     }
-
-    public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2 }
 
     public static class MessageBox
     {
-        public static MessageBoxResult Show(string messageBoxText)
+        public static void Show(string messageBoxText)
         {
             Console.WriteLine("message box: " + messageBoxText);
-            return MessageBoxResult.OK;
         }
     }
 }

@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
-using System.Windows.Threading;
 
 namespace System.Windows
 {
@@ -111,8 +110,6 @@ namespace System.Windows
         private readonly Dictionary<DependencyProperty, Binding> _bindings = new Dictionary<DependencyProperty, Binding>();
         private INotifyPropertyChanged _listened;
 
-        public Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
-
         public object GetValue(DependencyProperty dp)
         {
             Binding binding;
@@ -120,7 +117,7 @@ namespace System.Windows
             return ReadLocalValue(dp);
         }
 
-        public object ReadLocalValue(DependencyProperty dp)
+        internal object ReadLocalValue(DependencyProperty dp)
         {
             object value;
             return _values.TryGetValue(dp, out value) ? value : dp.DefaultValue;
@@ -135,13 +132,6 @@ namespace System.Windows
                 else _bindings.Remove(dp);
             }
             Store(dp, value, true);
-        }
-
-        public void ClearValue(DependencyProperty dp)
-        {
-            _bindings.Remove(dp);
-            Store(dp, dp.DefaultValue, true);
-            _values.Remove(dp);
         }
 
         private void Store(DependencyProperty dp, object value, bool always)

@@ -56,7 +56,6 @@ namespace System.Windows
         private bool _loaded;
 
         public string Name { get; set; }
-        public object Tag { get; set; }
         public double Width { get { return (double)GetValue(WidthProperty); } set { SetValue(WidthProperty, value); } }
         public double Height { get { return (double)GetValue(HeightProperty); } set { SetValue(HeightProperty, value); } }
         public double ActualWidth { get { return double.IsNaN(Width) ? 0 : Width; } }
@@ -148,13 +147,6 @@ namespace System.Windows
         public double X { get; set; }
         public double Y { get; set; }
         public override string ToString() { return X.ToString(Globalization.CultureInfo.InvariantCulture) + "," + Y.ToString(Globalization.CultureInfo.InvariantCulture); }
-    }
-
-    public struct Size
-    {
-        public Size(double width, double height) : this() { Width = width; Height = height; }
-        public double Width { get; set; }
-        public double Height { get; set; }
     }
 
     public struct Rect
