@@ -63,7 +63,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
-        public void A4_the_combo_index_picks_the_service_and_paging_restarts(string app)
+        public void A4_L1_the_combo_raises_ChangeService_through_the_register_and_its_index_picks_the_service(string app)
         {
             string output = AppSession.Run(app, Search + "select comboService 1; " + Search + "show; select comboService 2; " + Search + "show; select comboService 3; " + Search + "show");
             string[] shows = output.Split(new[] { "ImageSearchVIew" }, System.StringSplitOptions.RemoveEmptyEntries).Select(Thumbnails).ToArray();

@@ -68,6 +68,8 @@ namespace System.Windows
         public string Path = "";
         public bool TwoWay;
         public string ElementName;
+        public bool HasValue;
+        public object LastValue;
 
         internal object Source(DependencyObject target)
         {
@@ -113,7 +115,17 @@ namespace System.Windows
         public object GetValue(DependencyProperty dp)
         {
             Binding binding;
-            if (_bindings.TryGetValue(dp, out binding)) Store(dp, Markup.XamlReader.Convert(binding.Evaluate(this), dp.PropertyType), false);
+            if (_bindings.TryGetValue(dp, out binding))
+            {
+                // Converted once per source value: a URI string gives one image, not one a read.
+                object source = binding.Evaluate(this);
+                if (!binding.HasValue || !Equals(source, binding.LastValue))
+                {
+                    binding.HasValue = true;
+                    binding.LastValue = source;
+                    Store(dp, Markup.XamlReader.Convert(source, dp.PropertyType), false);
+                }
+            }
             return ReadLocalValue(dp);
         }
 
