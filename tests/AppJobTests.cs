@@ -81,7 +81,7 @@ namespace ZenvoVo.Tests
         [InlineData(AppSession.Mashup)]
         public void A5_a_thumbnail_shows_the_large_image_with_its_download_progress(string app)
         {
-            string output = AppSession.Run(app, Search + "click photoStack 0 btnThumb; wait 250; show; wait 1500; show");
+            string output = AppSession.Run(app, Search + "click photoStack 0 btnThumb; wait 400; show; wait 2000; show");
             string[] shows = output.Split(new[] { "ImageSearchVIew" }, System.StringSplitOptions.RemoveEmptyEntries);
 
             Match progress = Regex.Match(shows[0], "txtMessage Text=\"(\\d+)%\"");

@@ -34,7 +34,7 @@ namespace PhotoSearch
         private static readonly byte[] BlankGif = Convert.FromBase64String("R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==");
         private const int LargeImageBytes = 256 * 1024;
         private const int ChunkBytes = 16 * 1024;
-        private const int ChunkPause = 40;
+        private const int ChunkPause = 60;
         private readonly TcpListener _listener;
         private readonly List<CatalogPhoto> _catalog;
 
