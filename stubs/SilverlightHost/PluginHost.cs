@@ -97,8 +97,13 @@ namespace SilverlightHost
             BlockingCollection<string> lines = new BlockingCollection<string>();
             new Thread(() =>
             {
-                for (string line = input.ReadLine(); line != null; line = input.ReadLine()) lines.Add(line);
+                for (string line = input.ReadLine(); line != null; line = input.ReadLine())
+                {
+                    lines.Add(line);
+                    Deployment.Current.Dispatcher.BeginInvoke(() => { }); // wakes the loop
+                }
                 lines.CompleteAdding();
+                Deployment.Current.Dispatcher.BeginInvoke(() => { });
             }) { IsBackground = true }.Start();
 
             while (true)
