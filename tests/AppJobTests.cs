@@ -15,11 +15,6 @@ namespace ZenvoVo.Tests
             return Regex.Matches(output, pattern).Count;
         }
 
-        private static string Thumbnails(string output)
-        {
-            return string.Join("\n", output.Split('\n').Where(l => l.Contains("Image Source=") && !l.Contains("imgLarge")));
-        }
-
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
@@ -38,7 +33,7 @@ namespace ZenvoVo.Tests
         public void A2_a_search_fills_the_photos_from_the_chosen_service_and_disables_search_until_they_arrive(string app)
         {
             string output = AppSession.Run(app, "type txtKeyword cat; click btnSearch; show; wait 1500; show");
-            string[] shows = output.Split(new[] { "ImageSearchVIew" }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] shows = AppSession.Shows(output);
 
             Assert.Contains("btnSearch Content=\"검색\" IsEnabled=False", shows[0]);
             Assert.DoesNotContain("IsEnabled=False", shows[1]);
@@ -53,10 +48,10 @@ namespace ZenvoVo.Tests
         public void A3_the_same_keyword_adds_the_next_page_and_a_new_keyword_replaces_the_photos(string app)
         {
             string output = AppSession.Run(app, Search + "click btnSearch; wait 1500; show; type txtKeyword dog; click btnSearch; wait 1500; show");
-            string[] shows = output.Split(new[] { "ImageSearchVIew" }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] shows = AppSession.Shows(output);
 
-            Assert.Equal(25, Count(Thumbnails(shows[0]), "Image Source"));
-            Assert.Equal(7, Count(Thumbnails(shows[1]), "Image Source"));
+            Assert.Equal(25, Count(AppSession.Thumbnails(shows[0]), "Image Source"));
+            Assert.Equal(7, Count(AppSession.Thumbnails(shows[1]), "Image Source"));
             Assert.DoesNotContain("Siamese cat", shows[1]);
         }
 
@@ -66,7 +61,7 @@ namespace ZenvoVo.Tests
         public void A4_L1_the_combo_raises_ChangeService_through_the_register_and_its_index_picks_the_service(string app)
         {
             string output = AppSession.Run(app, Search + "select comboService 1; " + Search + "show; select comboService 2; " + Search + "show; select comboService 3; " + Search + "show");
-            string[] shows = output.Split(new[] { "ImageSearchVIew" }, System.StringSplitOptions.RemoveEmptyEntries).Select(Thumbnails).ToArray();
+            string[] shows = AppSession.Shows(output).Select(AppSession.Thumbnails).ToArray();
 
             Assert.Equal(18, Count(shows[0], @"Source=http://farm1\.static\.flickr\.com/10\d/\d+_s\d+_t\.jpg"));
             Assert.Equal(18, Count(shows[0], "Image Source"));
@@ -82,7 +77,7 @@ namespace ZenvoVo.Tests
         public void A5_a_thumbnail_shows_the_large_image_with_its_download_progress(string app)
         {
             string output = AppSession.Run(app, Search + "click photoStack 0 btnThumb; wait 400; show; wait 2000; show");
-            string[] shows = output.Split(new[] { "ImageSearchVIew" }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] shows = AppSession.Shows(output);
 
             Match progress = Regex.Match(shows[0], "txtMessage Text=\"(\\d+)%\"");
             Assert.True(progress.Success, shows[0]);
@@ -120,7 +115,7 @@ namespace ZenvoVo.Tests
         public void A8_the_wheel_over_the_thumbnails_scrolls_30_a_notch_within_bounds(string app)
         {
             string output = AppSession.Run(app, Search + "wheel svImages -2; show; wheel svImages -100; show; wheel svImages 100; show");
-            string[] shows = output.Split(new[] { "ImageSearchVIew" }, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] shows = AppSession.Shows(output);
 
             Assert.Contains("svImages VerticalOffset=60 ScrollableHeight=1200", shows[0]);
             Assert.Contains("svImages VerticalOffset=1200 ScrollableHeight=1200", shows[1]);
@@ -146,7 +141,7 @@ namespace ZenvoVo.Tests
         {
             string output = AppSession.Run(app, "wait 1000; show", designMode);
 
-            Assert.Equal(18, Count(Thumbnails(output), @"Source=http://imgnews\.naver\.com/image/thumb120/"));
+            Assert.Equal(18, Count(AppSession.Thumbnails(output), @"Source=http://imgnews\.naver\.com/image/thumb120/"));
             Assert.Contains("imgLarge Source=http://imgnews.naver.com/image/011/2009/01/16/psi1204200901161148270.jpg", output);
         }
     }

@@ -8,14 +8,9 @@ namespace ZenvoVo.Tests
     /// <summary>The rules that the apps' jobs rest on: the services' paging, the empty keyword, the URLs that 003 opens.</summary>
     public class AppRuleTests
     {
-        private static string[] Shows(string output)
-        {
-            return output.Split(new[] { "ImageSearchVIew" }, StringSplitOptions.RemoveEmptyEntries);
-        }
-
         private static int Thumbnails(string show)
         {
-            return show.Split('\n').Count(l => l.Contains("Image Source=") && !l.Contains("imgLarge"));
+            return Regex.Matches(AppSession.Thumbnails(show), "Image Source=").Count;
         }
 
         [Theory]
@@ -24,7 +19,7 @@ namespace ZenvoVo.Tests
         public void Flickr_Daum_and_Naver_page_through_every_match(string app)
         {
             const string twoPages = "type txtKeyword cat; click btnSearch; wait 1500; click btnSearch; wait 1500; show; ";
-            string[] shows = Shows(AppSession.Run(app, "select comboService 1; " + twoPages + "select comboService 2; " + twoPages + "select comboService 3; " + twoPages));
+            string[] shows = AppSession.Shows(AppSession.Run(app, "select comboService 1; " + twoPages + "select comboService 2; " + twoPages + "select comboService 3; " + twoPages));
 
             Assert.Equal(28, Thumbnails(shows[0]));
             // Daum leaves out the three GIF thumbnails.
@@ -38,7 +33,7 @@ namespace ZenvoVo.Tests
         [InlineData(AppSession.Mashup)]
         public void An_empty_keyword_finds_nothing_and_Live_Search_does_not_even_ask(string app)
         {
-            string[] shows = Shows(AppSession.Run(app, "type txtKeyword; select comboService 3; click btnSearch; wait 1000; show; select comboService 0; click btnSearch; wait 1000; show"));
+            string[] shows = AppSession.Shows(AppSession.Run(app, "type txtKeyword; select comboService 3; click btnSearch; wait 1000; show; select comboService 0; click btnSearch; wait 1000; show"));
 
             Assert.DoesNotContain("IsEnabled=False", shows[0]);
             Assert.Equal(0, Thumbnails(shows[0]));

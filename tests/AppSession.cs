@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using PhotoSearch;
 using Xunit;
@@ -23,6 +24,18 @@ namespace ZenvoVo.Tests
         /// <summary>The repository root and the build configuration, read off this assembly's folder.</summary>
         private static string Root { get { return Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../..")); } }
         private static string Configuration { get { return new DirectoryInfo(AppContext.BaseDirectory).Parent.Name; } }
+
+        /// <summary>The host's output cut at each "show": the text pictures of the tree, in order.</summary>
+        public static string[] Shows(string output)
+        {
+            return output.Split(new[] { "ImageSearchVIew" }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>The lines of the thumbnails' images in a text picture.</summary>
+        public static string Thumbnails(string show)
+        {
+            return string.Join("\n", show.Split('\n').Where(l => l.Contains("Image Source=") && !l.Contains("imgLarge")));
+        }
 
         public static string Run(string app, string commands, params string[] flags)
         {

@@ -185,7 +185,7 @@ namespace System.Windows.Controls
                     if (container is FrameworkElement) ((FrameworkElement)container).DataContext = item;
                 }
                 _containers.Add(container);
-                Adopt(container);
+                if (!old.Contains(container)) Adopt(container);
             }
         }
     }

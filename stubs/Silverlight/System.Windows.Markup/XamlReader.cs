@@ -31,14 +31,19 @@ namespace System.Windows.Markup
         /// <summary>Builds the XAML onto component, or onto a new object when it is null.</summary>
         internal static object Build(string xaml, object component)
         {
-            XElement root = XElement.Parse(xaml);
+            return CreateScoped(XElement.Parse(xaml), component, component);
+        }
+
+        /// <summary>Builds element with a name scope of its own, held by the element built.</summary>
+        private static object CreateScoped(XElement element, object instance, object component)
+        {
             Dictionary<string, object> scope = new Dictionary<string, object>();
-            object result = Create(root, component, component, scope);
+            object result = Create(element, instance, component, scope);
             if (result is FrameworkElement) ((FrameworkElement)result).NameScope = scope;
             return result;
         }
 
-        private static Type TypeOf(XName name, object component)
+        private static Type TypeOf(XName name)
         {
             string ns = name.NamespaceName;
             string typeName = name.LocalName;
@@ -57,7 +62,7 @@ namespace System.Windows.Markup
 
         private static object Create(XElement element, object instance, object component, Dictionary<string, object> scope)
         {
-            Type type = TypeOf(element.Name, component);
+            Type type = TypeOf(element.Name);
             if (type == typeof(DataTemplate)) return Template(element, component);
             if (instance == null) instance = Activator.CreateInstance(type);
             if (component == null) component = instance;
@@ -99,16 +104,7 @@ namespace System.Windows.Markup
         private static DataTemplate Template(XElement element, object component)
         {
             XElement body = element.Elements().First();
-            return new DataTemplate
-            {
-                Factory = () =>
-                {
-                    Dictionary<string, object> scope = new Dictionary<string, object>();
-                    object built = Create(body, null, component, scope);
-                    if (built is FrameworkElement) ((FrameworkElement)built).NameScope = scope;
-                    return (DependencyObject)built;
-                }
-            };
+            return new DataTemplate { Factory = () => (DependencyObject)CreateScoped(body, null, component) };
         }
 
         /// <summary>Property-element or content values: a collection gets them added, another property the one value.</summary>
@@ -116,9 +112,9 @@ namespace System.Windows.Markup
         {
             PropertyInfo property = instance.GetType().GetProperty(name);
             object current = property.GetValue(instance, null);
-            if (instance is ResourceDictionary || current is ResourceDictionary)
+            if (current is ResourceDictionary)
             {
-                ResourceDictionary resources = (ResourceDictionary)(current ?? instance);
+                ResourceDictionary resources = (ResourceDictionary)current;
                 for (int i = 0; i < values.Count; i++) resources.Add((string)elements[i].Attribute(X + "Key") ?? (string)elements[i].Attribute(X + "Name"), values[i]);
             }
             else if (current is IList && !(values.Count == 1 && property.PropertyType.IsInstanceOfType(values[0]) && property.CanWrite))
@@ -134,7 +130,7 @@ namespace System.Windows.Markup
             Binding binding = ParseBinding(value);
             if (local.Contains("."))
             {
-                Type owner = TypeOf(XName.Get(local.Substring(0, local.IndexOf('.')), name.NamespaceName == "" ? Presentation : name.NamespaceName), component);
+                Type owner = TypeOf(XName.Get(local.Substring(0, local.IndexOf('.')), name.NamespaceName == "" ? Presentation : name.NamespaceName));
                 DependencyProperty attached = DependencyProperty.Find(owner, local.Substring(local.IndexOf('.') + 1));
                 if (binding != null) ((DependencyObject)instance).SetBinding(attached, binding);
                 else ((DependencyObject)instance).SetValue(attached, Convert(value, attached.PropertyType));

@@ -30,14 +30,12 @@ namespace System.Windows
 
     public class DependencyProperty
     {
-        internal string Name;
         internal Type PropertyType;
-        internal Type OwnerType;
         internal PropertyMetadata Metadata;
 
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
-            return new DependencyProperty { Name = name, PropertyType = propertyType, OwnerType = ownerType, Metadata = typeMetadata };
+            return new DependencyProperty { PropertyType = propertyType, Metadata = typeMetadata };
         }
 
         public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata)
@@ -81,25 +79,31 @@ namespace System.Windows
             return target is FrameworkElement ? ((FrameworkElement)target).DataContext : null;
         }
 
-        internal object Evaluate(DependencyObject target)
+        private string[] Parts { get { return Path.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries); } }
+
+        /// <summary>The value that the first count parts of the path lead to from value.</summary>
+        private static object Follow(object value, string[] parts, int count)
         {
-            object value = Source(target);
-            if (value is INotifyPropertyChanged) target.Listen((INotifyPropertyChanged)value);
-            foreach (string part in Path.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries))
+            for (int i = 0; value != null && i < count; i++)
             {
-                if (value == null) return null;
-                PropertyInfo property = value.GetType().GetProperty(part);
+                PropertyInfo property = value.GetType().GetProperty(parts[i]);
                 value = property == null ? null : property.GetValue(value, null);
             }
             return value;
         }
 
+        internal object Evaluate(DependencyObject target)
+        {
+            object value = Source(target);
+            if (value is INotifyPropertyChanged) target.Listen((INotifyPropertyChanged)value);
+            string[] parts = Parts;
+            return Follow(value, parts, parts.Length);
+        }
+
         internal void WriteBack(DependencyObject target, object value)
         {
-            object source = Source(target);
-            string[] parts = Path.Split('.');
-            for (int i = 0; source != null && i < parts.Length - 1; i++)
-                source = source.GetType().GetProperty(parts[i]).GetValue(source, null);
+            string[] parts = Parts;
+            object source = Follow(Source(target), parts, parts.Length - 1);
             if (source == null) return;
             PropertyInfo property = source.GetType().GetProperty(parts[parts.Length - 1]);
             if (property != null && property.CanWrite) property.SetValue(source, Markup.XamlReader.Convert(value, property.PropertyType), null);
