@@ -23,13 +23,20 @@ namespace ZenvoVo.Tests.Library
             Assert.Equal("2", builder.InitParams[" size"]);
             Assert.True(builder.Params.ContainsKey("source"));
             Assert.Equal(5, builder.Params.Count);
-            Assert.DoesNotContain("<param", builder.InstallPromptHtml);
 
             string tag = builder.ToString();
             Assert.Contains("<param name=\"source\" value=\"http://localhost/ClientBin/App.xap\"/>", tag);
             Assert.Contains("<param name=\"initParams\" value=\"theme=dark, size=2\"/>", tag);
             Assert.DoesNotContain("<!--", tag);
             Assert.EndsWith("<a href=\"#install\">Install the plug-in</a></object>", tag);
+        }
+
+        [Fact]
+        public void The_install_prompt_keeps_nothing_of_the_params()
+        {
+            Page.Ensure();
+
+            Assert.Equal("<!-- install prompt --><a href=\"#install\">Install the plug-in</a>", new PlugInBuilder().InstallPromptHtml);
         }
 
         [Fact]

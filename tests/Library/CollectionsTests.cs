@@ -31,6 +31,18 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
+        public void A_removal_is_announced_with_its_key_and_value()
+        {
+            ObservableDictionary<string, int> dictionary = new ObservableDictionary<string, int> { { "thumbnail", 120 } };
+            NotifyCollectionChangedEventArgs removed = null;
+            dictionary.CollectionChanged += (s, e) => removed = e;
+
+            dictionary.Remove("thumbnail");
+
+            Assert.Equal(new KeyValuePair<string, int>("thumbnail", 120), removed.OldItems[0]);
+        }
+
+        [Fact]
         public void L6_added_items_come_in_by_the_buffer_on_the_timer()
         {
             SmoothAddObservableCollection<int> collection = new SmoothAddObservableCollection<int> { BufferCount = 2, TimeDelay = TimeSpan.FromMilliseconds(20) };
@@ -41,6 +53,19 @@ namespace ZenvoVo.Tests.Library
             Assert.Single(shown);
             Assert.True(Page.RunUntil(() => shown.Count == 5));
             Assert.Equal(new[] { 1, 2, 3, 4, 5 }, shown);
+        }
+
+        [Fact]
+        public void An_item_added_once_all_are_shown_goes_at_the_end()
+        {
+            SmoothAddObservableCollection<string> collection = new SmoothAddObservableCollection<string> { BufferCount = 2, TimeDelay = TimeSpan.FromMilliseconds(60) };
+            foreach (string item in new[] { "a", "b", "c", "d", "e" }) collection.Add(item);
+            ObservableCollection<string> shown = collection;
+            Assert.True(Page.RunUntil(() => shown.Count == 5));
+
+            collection.Add("f");
+
+            Assert.Equal(new[] { "a", "b", "c", "d", "e", "f" }, shown);
         }
 
         [Fact]

@@ -43,6 +43,21 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
+        public void Each_load_without_ConfigUrl_asks_for_the_default_file_beside_the_package()
+        {
+            Page.Ensure();
+            for (int load = 0; load < 2; load++)
+            {
+                Configuration.Current.IsLoaded = false;
+                Configuration.Current.InitParameters = new Dictionary<string, string>();
+
+                Assert.Equal("http://localhost/ClientBin/SilverlightConfig.xml", Configuration.Current.SilverlightConfigFile);
+                Assert.True(Page.RunUntil(() => Configuration.Current.IsLoaded));
+            }
+            Configuration.Current.IsLoaded = false;
+        }
+
+        [Fact]
         public void L4_the_keys_of_a_XAML_resource_dictionary_and_a_repeated_key_refused()
         {
             const string ns = "xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\"";

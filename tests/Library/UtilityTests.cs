@@ -49,6 +49,14 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
+        public void An_encoded_ampersand_stays_in_its_value()
+        {
+            QueryStringHelper query = new QueryStringHelper("http://localhost:9999/s.aspx?method=UpdateUser&username=Kim+%26+Lee");
+
+            Assert.Equal("Kim & Lee", query.QueryString["username"]);
+        }
+
+        [Fact]
         public void L11_the_path_and_the_file_name_of_a_URL_or_a_path()
         {
             Assert.Equal("http://example.org/images", IOPathHelper.GetPathOnly("http://example.org/images/cat.jpg"));

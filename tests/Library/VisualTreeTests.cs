@@ -57,6 +57,23 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
+        public void The_template_child_search_matches_the_type_itself_and_counts_matches_across_branches()
+        {
+            Button first = new Button();
+            Button second = new Button();
+            StackPanel panel = new StackPanel();
+            panel.Children.Add(new TextBlock());
+            panel.Children.Add(first);
+            Grid grid = new Grid();
+            grid.Children.Add(panel);
+            grid.Children.Add(second);
+            UserControl control = new UserControl { Content = grid };
+
+            Assert.Same(first, control.GetTemplateChild(typeof(Button)));
+            Assert.Same(second, control.GetTemplateChild(typeof(ButtonBase), 1));
+        }
+
+        [Fact]
         public void L20_the_root_panel_and_whether_an_element_is_in_the_visual_tree()
         {
             Page.Ensure();

@@ -32,6 +32,16 @@ namespace ZenvoVo.Tests.Library
         public string Secret { get; set; }
     }
 
+    public class Shelf
+    {
+        public Animal Back { get; set; }
+        [XmlElement("Cover")]
+        public Animal Front { get; set; }
+        [XmlArrayItem("Shot", typeof(Animal))]
+        public List<Animal> Shots { get; set; }
+        public List<string> Labels { get; } = new List<string>();
+    }
+
     public class XmlSerializerTests
     {
         private static XElement Parse(string xml) { return XElement.Parse(xml.TrimStart('\uFEFF')); }
@@ -68,6 +78,33 @@ namespace ZenvoVo.Tests.Library
             Assert.Equal(Mood.Happy, XElement.Parse("<Mood>Happy</Mood>").Deserialize<Mood>());
             Assert.Equal(Mood.Happy, XElement.Parse("<Mood>very-happy</Mood>").Deserialize<Mood>());
             Assert.Equal("Pet", Parse(new Animal { Name = "Nabi" }.SerializeToXml("Pet")).Name.LocalName);
+        }
+
+        [Fact]
+        public void An_object_member_named_apart_from_its_type_is_read_as_the_declared_type()
+        {
+            Shelf back = Parse(new Shelf { Back = new Animal { Name = "Nabi" }, Front = new Animal { Name = "Rex" } }.SerializeToXml()).Deserialize<Shelf>();
+
+            Assert.Equal("Nabi", back.Back.Name);
+            Assert.Equal("Rex", back.Front.Name);
+        }
+
+        [Fact]
+        public void The_items_of_a_member_are_written_and_read_under_its_XmlArrayItem_name()
+        {
+            XElement xml = Parse(new Shelf { Shots = new List<Animal> { new Animal { Name = "Bo" } } }.SerializeToXml());
+
+            Assert.Equal(new[] { "Shot" }, xml.Element("Shots").Elements().Select(e => e.Name.LocalName));
+            Assert.Equal(new[] { "Bo" }, xml.Deserialize<Shelf>().Shots.Select(a => a.Name));
+        }
+
+        [Fact]
+        public void The_items_of_a_read_only_collection_are_added_to_it()
+        {
+            Shelf shelf = new Shelf();
+            shelf.Labels.Add("top");
+
+            Assert.Equal(new[] { "top" }, Parse(shelf.SerializeToXml()).Deserialize<Shelf>().Labels);
         }
     }
 }

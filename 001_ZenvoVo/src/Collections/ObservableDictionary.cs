@@ -282,10 +282,7 @@ namespace ZenvoVo.Collections
                 }
                 if (_dic.Remove(key))
                 {
-                    // This passes only the value, not the key/value pair used in
-                    // CollectionChanging, so the changed and changing events carry different item
-                    // types.
-                    FireCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, value, 0));
+                    FireCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, 0));
                     return true;
                 }
             }

@@ -119,12 +119,11 @@ namespace ZenvoVo.Collections
             // 만약 타이머가 스탑해 있는 상태면 바로 넣고 타이머 시작.
             if (!_isTimerWorking)
             {
-                // An index at or past the end goes before the last visible item, not after it;
-                // into an empty list it goes at 0.
+                // An index at or past the end goes after the last visible item.
                 if (index < base.Count)
                     base.InsertItem(index, item);
                 else
-                    base.InsertItem(Math.Max(0, (base.Count - 1)), item);
+                    base.InsertItem(base.Count, item);
 
                 _count++;
                 // The timer starts on the first direct insert and again once BufferCount direct

@@ -96,6 +96,7 @@ namespace ZenvoVo.ComponentModel
             }
             else
             {
+                SilverlightConfigFile = DefaultSilverlightConfigFile;
                 int index = link.LastIndexOf("/");
                 if (index >= 0)
                 {

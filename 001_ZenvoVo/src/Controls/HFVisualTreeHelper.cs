@@ -62,19 +62,20 @@ namespace ZenvoVo.Controls
         {
             // Assumes the template is already applied. GetChild(control, 0) throws when the
             // control has no visual children.
-            return GetTemplateChild(control, VisualTreeHelper.GetChild(control, 0), type, 0, 0);
+            return GetTemplateChild(control, type, 0);
         }
 
         public static DependencyObject GetTemplateChild(this Control control, Type type, int index)
         {
-            return GetTemplateChild(control, VisualTreeHelper.GetChild(control, 0), type, index, 0);
+            int count = 0;
+            return GetTemplateChild(control, VisualTreeHelper.GetChild(control, 0), type, index, ref count);
         }
 
         /// <summary>
         /// 递归的获得指定类型对象
         /// </summary>
         /// <returns></returns>
-        public static DependencyObject GetTemplateChild(this Control control, DependencyObject element, Type type, int index, int count)
+        public static DependencyObject GetTemplateChild(this Control control, DependencyObject element, Type type, int index, ref int count)
         {
             DependencyObject result = null;
 
@@ -83,13 +84,10 @@ namespace ZenvoVo.Controls
                 return null;
             }
 
-            // IsSubclassOf excludes the type itself, so an element of exactly this type never
-            // matches; only derived types count.
-            if (element.GetType().IsSubclassOf(type))
+            // The type itself and its derived types match; count is shared by every branch, so
+            // the index-th match in traversal order is returned.
+            if (type.IsInstanceOfType(element))
             {
-                // count is passed by value, so a skipped match is not seen by sibling branches.
-                // Each branch counts on its own, and an index above 0 may return an element that
-                // is not the index-th match overall.
                 if (count++ < index)
                 {
                     return null;
@@ -107,7 +105,7 @@ namespace ZenvoVo.Controls
                 {
                     foreach (UIElement child in (element as Panel).Children)
                     {
-                        result = GetTemplateChild(control, child, type, index, count);
+                        result = GetTemplateChild(control, child, type, index, ref count);
                         if (result != null)
                         {
                             return result;
@@ -119,7 +117,7 @@ namespace ZenvoVo.Controls
             List<DependencyObject> properties = GetContentProperties(element);
             foreach (var property in properties)
             {
-                result = GetTemplateChild(control, property, type, index, count);
+                result = GetTemplateChild(control, property, type, index, ref count);
                 if (result != null)
                 {
                     return result;

@@ -53,9 +53,9 @@ namespace ZenvoVo.Utility
                 return;
             }
             BaseUrl = url.Substring(0, index);
-            // The whole query is decoded before splitting, so an encoded "&" or "=" in a value
-            // splits it wrongly.
-            string temp = HttpUtility.UrlDecode(url.Substring(index + 1));
+            // The query is split first and each key and value decoded, so an encoded "&" or "="
+            // stays in its value.
+            string temp = url.Substring(index + 1);
             string[] arPara = temp.Split(new[] { "&" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var para in arPara)
             {
@@ -63,7 +63,7 @@ namespace ZenvoVo.Utility
                 // Pairs without "=" are dropped. In "a=b=c", only "b" is kept as the value.
                 if (array.Length > 1)
                 {
-                    QueryString.Add(array[0], array[1]);
+                    QueryString.Add(HttpUtility.UrlDecode(array[0]), HttpUtility.UrlDecode(array[1]));
                 }
             }
         }

@@ -181,7 +181,10 @@ namespace ZenvoVo.XmlSerializer
                                         // because other read-only values could not be set back.
                                         if (pi.CanWrite)
                                         {
-                                            value = GetContents(value);
+                                            // The items of an XmlArrayItem member are written
+                                            // under the names that its attributes give.
+                                            value = CheckXmlAttributes(pi) != XmlAttributes.XmlArrayItem ? GetContents(value)
+                                                : ((IEnumerable)value).Cast<object>().Where(item => item != null).Select(item => GetXElement(item, GetXArrayItemName(pi, item.GetType()))).ToArray();
                                             var xe = new XElement(name, value);
                                             collection.Add(xe);
                                         }

@@ -76,8 +76,9 @@ namespace ZenvoVo.XmlSerializer
             }
             else
             {
-                // The element name must match the type's XML name. Otherwise only XmlInclude
-                // subtypes whose names match are tried, and anything else returns null.
+                // An element with the type's XML name is read as the type. Otherwise XmlInclude
+                // subtypes whose names match are tried, then an element inside another is read as
+                // the declared type when it can be created; anything else returns null.
                 if (GetXElementName(type) == xe.Name.LocalName)
                 {
                     // The type needs a public parameterless constructor, or Activator throws.
@@ -98,6 +99,12 @@ namespace ZenvoVo.XmlSerializer
                             return Deserialize(xe, attr.Type);
                         }
                     }
+                }
+                if (xe.Parent != null && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    var obj = Activator.CreateInstance(type);
+                    Deserialize(ref obj, xe, type);
+                    return obj;
                 }
             }
             return null;
@@ -283,15 +290,18 @@ namespace ZenvoVo.XmlSerializer
                         if (getData != null)
                         {
                             // A read-only property is treated as a collection when its type has a
-                            // Count property. The result is marked as set even though the value
-                            // read here is never written back to the model.
+                            // Count property. The items read are added to the collection that the
+                            // getter gives.
                             var coll = pi.PropertyType.GetProperty("Count");
                             if (coll != null)
                             {
                                 var el = xe.Element(GetXElementName(pi));
                                 if (el != null)
                                 {
-                                    getData = Deserialize(el, pi.PropertyType);
+                                    var items = Deserialize(el, pi.PropertyType) as IEnumerable;
+                                    if (items != null)
+                                        foreach (var item in items)
+                                            GetAddMethod(pi.PropertyType).Invoke(getData, new object[] { item });
                                     notSet = false;
                                 }
                             }

@@ -84,17 +84,18 @@ namespace ZenvoVo.XmlSerializer
         }
 
         /// <summary>
-        /// XmlArrayItem 특성에 지정된 요소 이름을 반환합니다. 없으면 멤버 이름을 반환합니다.
+        /// 항목의 타입에 맞는 XmlArrayItem 특성에 지정된 요소 이름을 반환합니다. 없으면 null을 반환합니다.
         /// </summary>
         /// <param name="mi"></param>
+        /// <param name="itemType"></param>
         /// <returns></returns>
-        private static string GetXArrayItemName(MemberInfo mi)
+        private static string GetXArrayItemName(MemberInfo mi, Type itemType)
         {
             var atts = (XmlArrayItemAttribute[])mi.GetCustomAttributes(typeof(XmlArrayItemAttribute), true);
-            // An XmlArrayItem with no ElementName returns null rather than falling back to the
-            // member name.
-            if (atts.Length == 0 || atts[0] == null) return mi.Name;
-            return atts[0].ElementName;
+            // The attribute naming the item's type, or naming no type, gives the name. With none,
+            // or with no ElementName, null is returned and the item keeps its type's name.
+            foreach (var att in atts) if (att.Type == null || att.Type == itemType) return att.ElementName;
+            return null;
         }
 
         /// <summary>

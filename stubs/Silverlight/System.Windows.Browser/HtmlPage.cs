@@ -76,12 +76,16 @@ namespace System.Windows.Browser
             return base.GetProperty(name) ?? GetAttribute(name);
         }
 
+        private static readonly string[] VoidElements = { "area", "base", "br", "col", "embed", "hr", "img", "input", "link", "meta", "param", "source", "track", "wbr" };
+
         internal string OuterHtml
         {
             get
             {
                 StringBuilder html = new StringBuilder("<" + TagName);
                 foreach (KeyValuePair<string, string> attribute in _attributes) html.Append(" " + attribute.Key + "=\"" + attribute.Value + "\"");
+                // A void element such as param has no end tag.
+                if (VoidElements.Contains(TagName.ToLowerInvariant())) return html.Append(">").ToString();
                 return html.Append(">" + GetProperty("innerHTML") + "</" + TagName + ">").ToString();
             }
         }
