@@ -42,6 +42,24 @@ namespace ZenvoVo.Tests.Library
         public List<string> Labels { get; } = new List<string>();
     }
 
+    [System.Flags]
+    public enum Paws { None = 0, Front = 1, Back = 2 }
+
+    public class Box<T> { public T Value { get; set; } }
+
+    public class Row : List<string> { }
+
+    public class Kennel
+    {
+        public Paws Paws { get; set; }
+        [XmlArrayItem("Tag", typeof(string))]
+        public string[] Tags { get; set; }
+        public HashSet<string> Toys { get; set; }
+        public Box<string> Bed { get; set; }
+        public Row Row { get; set; }
+        public string Code { set { } }
+    }
+
     public class XmlSerializerTests
     {
         private static XElement Parse(string xml) { return XElement.Parse(xml.TrimStart('\uFEFF')); }
@@ -105,6 +123,27 @@ namespace ZenvoVo.Tests.Library
             shelf.Labels.Add("top");
 
             Assert.Equal(new[] { "top" }, Parse(shelf.SerializeToXml()).Deserialize<Shelf>().Labels);
+        }
+
+        [Fact]
+        public void A_flags_combination_and_an_array_member_go_to_XML_and_back()
+        {
+            Kennel back = Parse(new Kennel { Paws = Paws.Front | Paws.Back, Tags = new[] { "old", "calm" } }.SerializeToXml()).Deserialize<Kennel>();
+
+            Assert.Equal(Paws.Front | Paws.Back, back.Paws);
+            Assert.Equal(new[] { "old", "calm" }, back.Tags);
+        }
+
+        [Fact]
+        public void Sets_wrappers_and_indexed_items_are_written_and_a_set_only_member_is_left_out()
+        {
+            XElement xml = Parse(new Kennel { Toys = new HashSet<string> { "ball" }, Bed = new Box<string> { Value = "mat" }, Row = new Row { "a", "b" } }.SerializeToXml());
+
+            Assert.Equal("ball", (string)xml.Element("Toys").Element("String"));
+            Assert.Equal("mat", (string)xml.Element("Bed").Element("Value"));
+            Assert.Equal(new[] { "a", "b" }, xml.Element("Row").Element("Item").Elements("String").Select(e => e.Value));
+            Assert.Null(xml.Element("Code"));
+            Assert.Equal("Strings", Parse(new HashSet<string> { "ball" }.SerializeToXml()).Name.LocalName);
         }
     }
 }

@@ -115,7 +115,7 @@ namespace ZenvoVo.XmlSerializer
             //EnumTyped
             if (type.IsEnum) return GetEnumName(addValue);
 
-            if (type.IsGenericType)
+            if (type.IsGenericType && addValue is IEnumerable)
             {
                 var arrItemAtts = (XmlArrayItemAttribute[])type.GetCustomAttributes(typeof(XmlArrayItemAttribute), true);
                 if (arrItemAtts.Length == 0)
@@ -141,10 +141,10 @@ namespace ZenvoVo.XmlSerializer
                 {
                     var getMethod = GetGetMethod(pi);
                     object value = null;
-                    // Properties reflected from System.RuntimeType and properties of type
-                    // ResourceDictionary are skipped so that reflection objects and resource trees
-                    // are not walked.
-                    if (pi.ReflectedType.FullName != "System.RuntimeType")
+                    // Properties reflected from System.RuntimeType, properties of type
+                    // ResourceDictionary and properties without a public getter are skipped so
+                    // that reflection objects and resource trees are not walked.
+                    if (pi.ReflectedType.FullName != "System.RuntimeType" && getMethod != null)
                     {
                         if(pi.PropertyType.FullName != "System.Windows.ResourceDictionary")
                         {
@@ -179,11 +179,12 @@ namespace ZenvoVo.XmlSerializer
                                         // its contents. A read-only property is written only when
                                         // it is a non-string class implementing IEnumerable,
                                         // because other read-only values could not be set back.
+                                        // An indexer's value is already its item elements.
                                         if (pi.CanWrite)
                                         {
                                             // The items of an XmlArrayItem member are written
                                             // under the names that its attributes give.
-                                            value = CheckXmlAttributes(pi) != XmlAttributes.XmlArrayItem ? GetContents(value)
+                                            value = count != 0 ? value : CheckXmlAttributes(pi) != XmlAttributes.XmlArrayItem ? GetContents(value)
                                                 : ((IEnumerable)value).Cast<object>().Where(item => item != null).Select(item => GetXElement(item, GetXArrayItemName(pi, item.GetType()))).ToArray();
                                             var xe = new XElement(name, value);
                                             collection.Add(xe);
@@ -192,7 +193,7 @@ namespace ZenvoVo.XmlSerializer
                                         {
                                             if (pi.PropertyType.GetInterface("IEnumerable", false) != null || pi.PropertyType.Name == "IEnumerable")
                                             {
-                                                value = GetGenericXElementItems(value);
+                                                value = count != 0 ? value : GetGenericXElementItems(value);
                                                 var xe = new XElement(name, value);
                                                 collection.Add(xe);
                                             }
@@ -225,7 +226,7 @@ namespace ZenvoVo.XmlSerializer
             if (!_oDicGetMethodByProperty.TryGetValue(pi, out mi))
             {
                 // GetGetMethod returns only public getters, so a property with a non-public getter
-                // caches null. Invoking that getter later then throws.
+                // caches null, and such a property is not written.
                 mi = pi.GetGetMethod();
                 _oDicGetMethodByProperty.Add(pi, mi);
             }
@@ -247,7 +248,7 @@ namespace ZenvoVo.XmlSerializer
             // null and not an empty array.
             if (target == null) return null;
 
-            var colType = target.GetType().GetProperty("Item").PropertyType;
+            var colType = target.GetType().GetProperty("Item")?.PropertyType;
             if (itemType != null)
             {
                 // When the attribute names a type, it must equal the indexer's type exactly. A

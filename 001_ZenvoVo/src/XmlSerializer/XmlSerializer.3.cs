@@ -69,6 +69,11 @@ namespace ZenvoVo.XmlSerializer
                         return f.GetValue(null);
                     }
                 }
+
+                // A flags combination or an undefined number is written as its text and parsed.
+                long number;
+                if (xe.Value.Contains(",") || long.TryParse(xe.Value, out number))
+                    return Enum.Parse(type, xe.Value, false);
             }
             else if (type.IsGenericType)
             {
@@ -221,12 +226,13 @@ namespace ZenvoVo.XmlSerializer
 
                             // A new collection is created and filled, then assigned through the
                             // setter below. This replaces any instance the constructor had made.
-                            saveData = Activator.CreateInstance(pi.PropertyType);
+                            // An array is filled through a list and copied at the end.
+                            saveData = Activator.CreateInstance(pi.PropertyType.IsArray ? typeof(List<object>) : pi.PropertyType);
 
                             var arrItemAtts = (XmlArrayItemAttribute[])pi.GetCustomAttributes(typeof(XmlArrayItemAttribute), true);
                             if (arrItemAtts == null) continue;
 
-                            var miAdd = GetAddMethod(pi.PropertyType);
+                            var miAdd = GetAddMethod(saveData.GetType());
                             foreach (var att in arrItemAtts)
                             {
                                 // Children are matched only by each attribute's ElementName, and
@@ -237,6 +243,12 @@ namespace ZenvoVo.XmlSerializer
                                     if (objItem != null)
                                         miAdd.Invoke(saveData, new object[] { objItem });
                                 }
+                            }
+                            if (pi.PropertyType.IsArray)
+                            {
+                                var array = Array.CreateInstance(pi.PropertyType.GetElementType(), ((IList)saveData).Count);
+                                ((IList)saveData).CopyTo(array, 0);
+                                saveData = array;
                             }
 
                             break;

@@ -121,9 +121,10 @@ namespace ZenvoVo.XmlSerializer
         {
             var type = targetEnum.GetType();
             string name = targetEnum.ToString();
-            // This assumes the value's text is a single defined field name. A flags combination or
-            // an undefined numeric value makes GetField return null, and the next line throws.
+            // A flags combination or an undefined numeric value names no field and is written as
+            // its text.
             var fi = type.GetField(name);
+            if (fi == null) return name;
             var atts = fi.GetCustomAttributes(typeof(XmlEnumAttribute), true);
             if (atts.Length != 0)
             {
@@ -152,11 +153,11 @@ namespace ZenvoVo.XmlSerializer
             if (arrayAtts.Length != 0 && arrayAtts[0] != null) return arrayAtts[0].ElementName;
 
             // A generic type with no naming attribute is named after its item type plus "s", for
-            // example a List of Foo becomes "Foos". The type must expose an "Item" indexer,
-            // otherwise GetProperty returns null and the next line throws.
+            // example a List of Foo becomes "Foos". Without an "Item" indexer the first type
+            // argument is the item type.
             if (mi is Type && (mi as Type).IsGenericType)
             {
-                mi = (mi as Type).GetProperty("Item").PropertyType;
+                mi = (mi as Type).GetProperty("Item")?.PropertyType ?? (mi as Type).GetGenericArguments()[0];
                 return GetXElementName(mi) + "s";
             }
             return mi.Name;
