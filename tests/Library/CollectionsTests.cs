@@ -31,15 +31,31 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void A_removal_is_announced_with_its_key_and_value()
+        public void Each_change_is_announced_with_its_pair_at_the_position_of_its_key()
         {
             ObservableDictionary<string, int> dictionary = new ObservableDictionary<string, int> { { "thumbnail", 120 } };
-            NotifyCollectionChangedEventArgs removed = null;
-            dictionary.CollectionChanged += (s, e) => removed = e;
+            List<NotifyCollectionChangedEventArgs> events = new List<NotifyCollectionChangedEventArgs>();
+            dictionary.CollectionChanged += (s, e) => events.Add(e);
 
-            dictionary.Remove("thumbnail");
+            dictionary["large"] = 640;
+            dictionary["large"] = 800;
+            dictionary.Remove("large");
 
-            Assert.Equal(new KeyValuePair<string, int>("thumbnail", 120), removed.OldItems[0]);
+            Assert.Equal(new[] { NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Replace, NotifyCollectionChangedAction.Remove }, events.Select(e => e.Action));
+            Assert.Equal(new[] { 1, 1 }, new[] { events[0].NewStartingIndex, events[1].NewStartingIndex });
+            Assert.Equal(1, events[2].OldStartingIndex);
+            Assert.Equal(new KeyValuePair<string, int>("large", 800), events[2].OldItems[0]);
+        }
+
+        [Fact]
+        public void A_pair_is_found_and_removed_only_with_its_own_value()
+        {
+            ICollection<KeyValuePair<string, int>> pairs = new ObservableDictionary<string, int> { { "thumbnail", 120 }, { "large", 640 } };
+
+            Assert.False(pairs.Contains(new KeyValuePair<string, int>("thumbnail", 640)));
+            Assert.False(pairs.Remove(new KeyValuePair<string, int>("thumbnail", 640)));
+            Assert.True(pairs.Remove(new KeyValuePair<string, int>("thumbnail", 120)));
+            Assert.Equal("large", Assert.Single(pairs).Key);
         }
 
         [Fact]

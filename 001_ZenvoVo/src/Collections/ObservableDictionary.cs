@@ -177,20 +177,17 @@ namespace ZenvoVo.Collections
             set
             {
                 TValue old;
-                _dic.TryGetValue(key, out old);
+                // An absent key is added, and announced as an Add.
+                if (!_dic.TryGetValue(key, out old)) { Add(key, value); return; }
                 KeyValuePair<TKey, TValue> newitem = new KeyValuePair<TKey, TValue>(key, value);
                 KeyValuePair<TKey, TValue> olditem = new KeyValuePair<TKey, TValue>(key, old);
-                // A Replace event is raised even when the key is absent, in which case the old
-                // pair carries default(TValue). A handler that cancels stops the write, and no
-                // CollectionChanged follows.
+                // A handler that cancels stops the write, and no CollectionChanged follows.
                 if (!FireCollectionChanging(new NotifyCollectionChangingEventArgs(NotifyCollectionChangedAction.Replace, newitem, olditem)))
                 {
                     return;
                 }
                 _dic[key] = value;
-                // The index is always 0 because a dictionary has no positional order, so listeners
-                // must not rely on it.
-                FireCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, newitem, olditem, 0));
+                FireCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, newitem, olditem, IndexOf(key)));
             }
         }
 
@@ -215,7 +212,7 @@ namespace ZenvoVo.Collections
             // Throws on a duplicate key; a null key also throws here, after the veto step has
             // already run.
             _dic.Add(key, value);
-            FireCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, 0));
+            FireCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, IndexOf(key)));
         }
 
         /// <summary>
@@ -280,13 +277,22 @@ namespace ZenvoVo.Collections
                 {
                     return false;
                 }
+                int index = IndexOf(key);
                 if (_dic.Remove(key))
                 {
-                    FireCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, 0));
+                    FireCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
                     return true;
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// The key's position in enumeration order, as a bound view counts it.
+        /// </summary>
+        private int IndexOf(TKey key)
+        {
+            return _dic.Keys.TakeWhile(k => !_dic.Comparer.Equals(k, key)).Count();
         }
 
         /// <summary>
@@ -355,9 +361,7 @@ namespace ZenvoVo.Collections
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item)
         {
-            // Checks the key and the value independently, so this returns true when the value
-            // exists under some other key.
-            return ContainsKey(item.Key) && ContainsValue(item.Value);
+            return ((ICollection<KeyValuePair<TKey, TValue>>)_dic).Contains(item);
         }
 
         void ICollection<KeyValuePair<TKey, TValue>>.CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex)
@@ -377,8 +381,8 @@ namespace ZenvoVo.Collections
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item)
         {
-            // Removes by key alone; the value in item is ignored.
-            return Remove(item.Key);
+            // Removes only when the key holds the item's value.
+            return ((ICollection<KeyValuePair<TKey, TValue>>)_dic).Contains(item) && Remove(item.Key);
         }
 
         #endregion

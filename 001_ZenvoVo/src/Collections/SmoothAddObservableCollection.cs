@@ -168,6 +168,7 @@ namespace ZenvoVo.Collections
             if (_tempCollection.Count == 0)
             {
                 _isTimerWorking = false;
+                _count = 0;
                 return;
             }
             else
@@ -210,9 +211,8 @@ namespace ZenvoVo.Collections
 
         protected override void RemoveItem(int index)
         {
-            // Uses the combined Count, so an index inside the buffer range removes from the buffer
-            // instead of the visible list.
-            if (Count <= index)
+            // An index past the visible items removes from the buffer instead of the visible list.
+            if (base.Count <= index)
             {
                 int tempIndex = index - base.Count;
                 if (_tempCollection.Count > tempIndex)
