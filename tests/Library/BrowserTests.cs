@@ -19,14 +19,15 @@ namespace ZenvoVo.Tests.Library
             PlugInBuilder builder = new PlugInBuilder();
 
             Assert.Equal("silverlightControl", builder.Attributes["ID"]);
-            Assert.Equal(new[] { "theme", " size" }, builder.InitParams.Keys);
+            Assert.Equal(new[] { "theme", " size", " feed" }, builder.InitParams.Keys);
             Assert.Equal("2", builder.InitParams[" size"]);
+            Assert.Equal("/photos?q=cat", builder.InitParams[" feed"]);
             Assert.True(builder.Params.ContainsKey("source"));
             Assert.Equal(5, builder.Params.Count);
 
             string tag = builder.ToString();
             Assert.Contains("<param name=\"source\" value=\"http://localhost/ClientBin/App.xap\"/>", tag);
-            Assert.Contains("<param name=\"initParams\" value=\"theme=dark, size=2\"/>", tag);
+            Assert.Contains("<param name=\"initParams\" value=\"theme=dark, size=2, feed=/photos?q=cat\"/>", tag);
             Assert.DoesNotContain("<!--", tag);
             Assert.EndsWith("<a href=\"#install\">Install the plug-in</a></object>", tag);
         }
@@ -79,6 +80,9 @@ namespace ZenvoVo.Tests.Library
             HtmlEventArgs handled = wheel("wheelDelta", -120);
             wheel("detail", 6);
             element.RaiseMouse(2, new Point(500, 5));
+            wheel("wheelDelta", 120);
+            element.RaiseMouse(0, new Point(5, 5));
+            helper.Dispose();
             wheel("wheelDelta", 120);
 
             Assert.Equal(new[] { -1.0, -2 }, deltas);

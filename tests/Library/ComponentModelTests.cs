@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -96,6 +97,8 @@ namespace ZenvoVo.Tests.Library
             Page.RunUntil(() => false, 100);
 
             Assert.Equal(paused, ticks);
+            timer.Interval = TimeSpan.FromMilliseconds(10);
+            Assert.True(Page.RunUntil(() => ticks > paused));
             Assert.Throws<InvalidOperationException>(() => new StoryboardTimer().Start());
         }
 
@@ -119,15 +122,19 @@ namespace ZenvoVo.Tests.Library
         public void L24_a_translate_storyboard_is_made_from_key_frames()
         {
             SplineDoubleKeyFrame x = new SplineDoubleKeyFrame { KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(1)), Value = 100 };
-            SplineDoubleKeyFrame y = new SplineDoubleKeyFrame { KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(1)), Value = 40 };
+            SplineDoubleKeyFrame y = new SplineDoubleKeyFrame { KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(1)), Value = 40.5 };
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 
             Storyboard story = Animation.MotionFactory.CreateTranslate("slide", "card", TimeSpan.FromSeconds(2), new Point(0, double.NaN), x, y, 0.5);
+            CultureInfo.CurrentCulture = culture;
             DoubleAnimationUsingKeyFrames[] tracks = story.Children.Cast<DoubleAnimationUsingKeyFrames>().ToArray();
 
             Assert.Equal(new[] { "card", "card" }, tracks.Select(t => (string)t.GetValue(Storyboard.TargetNameProperty)));
             Assert.EndsWith("(TranslateTransform.Y)", (string)tracks[1].GetValue(Storyboard.TargetPropertyProperty));
-            Assert.Equal(new[] { 0.0, 100, 50, 100 }, tracks[0].KeyFrames.Select(k => k.Value));
-            Assert.Equal(new[] { 40.0, 60, 40 }, tracks[1].KeyFrames.Select(k => k.Value));
+            Assert.Equal(new[] { 0.0, 100, 150, 100 }, tracks[0].KeyFrames.Select(k => k.Value));
+            Assert.Equal(new[] { 0.0, 1, 2, 3 }, tracks[0].KeyFrames.Select(k => k.KeyTime.TimeSpan.TotalSeconds));
+            Assert.Equal(new[] { 40.5, 60.75, 40.5 }, tracks[1].KeyFrames.Select(k => k.Value));
             Assert.Equal(new[] { 1.0, 2, 3 }, tracks[1].KeyFrames.Select(k => k.KeyTime.TimeSpan.TotalSeconds));
             Assert.Equal(TimeSpan.FromSeconds(2), tracks[0].BeginTime);
         }

@@ -15,7 +15,7 @@ namespace ZenvoVo.Tests.Library
         {
             new Application();
             Application.Current.Host.Source = new Uri("http://localhost/ClientBin/App.xap");
-            HtmlPage.SetUp(PluginHost.CreateObjectElement("App", "theme=dark, size=2,broken"), true);
+            HtmlPage.SetUp(PluginHost.CreateObjectElement("App", "theme=dark, size=2,broken, feed=/photos?q=cat"), true);
         }
 
         /// <summary>Makes the UI loop this thread's: async completions then come back to it.</summary>

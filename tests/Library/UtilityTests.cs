@@ -124,6 +124,12 @@ namespace ZenvoVo.Tests.Library
             Assert.Equal(50, element.GetTranslateTransform().X);
             Assert.Equal(20, element.GetTranslateTransform().Y);
             Assert.Throws<Exception>(() => new TextBlock().ChangeRenderTransformOriginByPoint(new Point(1, 1)));
+            TextBlock moved = new TextBlock();
+            moved.GetScaleTransform();
+            moved.GetTranslateTransform();
+            moved.GetRotateTransform();
+            moved.GetSkewTransform();
+            Assert.Equal(new[] { typeof(ScaleTransform), typeof(SkewTransform), typeof(RotateTransform), typeof(TranslateTransform) }, moved.GetTransformGroup().Children.Select(t => t.GetType()));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -71,13 +72,13 @@ namespace ZenvoVo.ComponentModel
                         {
                         template.Append(" <SplineDoubleKeyFrame");
                         template.Append(" KeyTime=\"00:00:00\"");
-                        // The double is appended with the current culture, so under a culture that
-                        // writes decimals with a comma the markup can stop parsing.
-                        template.Append(" Value=\"").Append(beginOffset.X).Append("\" />");
+                        // Numbers are written with the invariant culture, so the markup parses
+                        // under any culture.
+                        template.Append(" Value=\"").Append(beginOffset.X.ToString(CultureInfo.InvariantCulture)).Append("\" />");
                     }
                     template.Append(" <SplineDoubleKeyFrame");
                     template.Append(" KeyTime=\"").Append((translateX as DoubleKeyFrame).KeyTime.ToString()).Append("\"");
-                    template.Append(" Value=\"").Append((translateX as DoubleKeyFrame).Value.ToString()).Append("\"");
+                    template.Append(" Value=\"").Append((translateX as DoubleKeyFrame).Value.ToString(CultureInfo.InvariantCulture)).Append("\"");
                     // This appends KeySpline's own ToString, while the Y branch writes the two
                     // control points separately, so the X and Y splines can serialize differently.
                     template.Append(" KeySpline=\"").Append(translateX.KeySpline).Append("\" />");
@@ -86,16 +87,17 @@ namespace ZenvoVo.ComponentModel
                     // produces them.
                     if (overheadRate > 0)
                     {
+                        // As on the Y track: the value overshoots to v times (1 + rate) at t plus
+                        // twice t times rate, and settles back to v a further step of that time
+                        // times rate later. For t = 1 s, v = 100 and rate 0.5: 150 at 2 s, 100 at 3 s.
+                        long overheadTicks = (translateX as DoubleKeyFrame).KeyTime.TimeSpan.Ticks;
+                        overheadTicks = overheadTicks + ((long)(overheadTicks * overheadRate)) * 2;
                         template.Append(" <SplineDoubleKeyFrame");
-                        // Both the time and the value are scaled by the rate. For a frame at 1 s
-                        // and value 100 with rate 0.5, this gives a frame at 0.5 s and value 50.
-                        template.Append(" KeyTime=\"").Append(new TimeSpan((long)((translateX as DoubleKeyFrame).KeyTime.TimeSpan.Ticks * overheadRate)).ToString()).Append("\"");
-                        template.Append(" Value=\"").Append(((translateX as DoubleKeyFrame).Value * overheadRate).ToString()).Append("\" />");
+                        template.Append(" KeyTime=\"").Append(new TimeSpan(overheadTicks).ToString()).Append("\"");
+                        template.Append(" Value=\"").Append(((translateX as DoubleKeyFrame).Value + (translateX as DoubleKeyFrame).Value * overheadRate).ToString(CultureInfo.InvariantCulture)).Append("\" />");
                         template.Append(" <SplineDoubleKeyFrame");
-                        // This repeats the main frame's time and value, so the X track ends on the
-                        // requested value.
-                        template.Append(" KeyTime=\"").Append((translateX as DoubleKeyFrame).KeyTime.ToString()).Append("\"");
-                        template.Append(" Value=\"").Append((translateX as DoubleKeyFrame).Value.ToString()).Append("\" />");
+                        template.Append(" KeyTime=\"").Append(new TimeSpan(overheadTicks + (long)(overheadTicks * overheadRate)).ToString()).Append("\"");
+                        template.Append(" Value=\"").Append((translateX as DoubleKeyFrame).Value.ToString(CultureInfo.InvariantCulture)).Append("\" />");
                     }
                 template.Append(" </DoubleAnimationUsingKeyFrames>");
             }
@@ -107,12 +109,12 @@ namespace ZenvoVo.ComponentModel
                         {
                         template.Append(" <SplineDoubleKeyFrame");
                         template.Append(" KeyTime=\"00:00:00\"");
-                        template.Append(" Value=\"").Append(beginOffset.Y).Append("\" />");
+                        template.Append(" Value=\"").Append(beginOffset.Y.ToString(CultureInfo.InvariantCulture)).Append("\" />");
                     }
                     template.Append(" <SplineDoubleKeyFrame");
                     template.Append(" KeyTime=\"").Append((translateY as DoubleKeyFrame).KeyTime.ToString()).Append("\"");
-                    template.Append(" Value=\"").Append((translateY as DoubleKeyFrame).Value.ToString()).Append("\"");
-                    template.Append(" KeySpline=\"").Append(translateY.KeySpline.ControlPoint1.ToString()).Append(",").Append(translateY.KeySpline.ControlPoint2.ToString()).Append("\" />");
+                    template.Append(" Value=\"").Append((translateY as DoubleKeyFrame).Value.ToString(CultureInfo.InvariantCulture)).Append("\"");
+                    template.Append(" KeySpline=\"").Append(translateY.KeySpline.ControlPoint1.ToString(CultureInfo.InvariantCulture)).Append(",").Append(translateY.KeySpline.ControlPoint2.ToString(CultureInfo.InvariantCulture)).Append("\" />");
 
                     if (overheadRate > 0)
                     {
@@ -120,7 +122,7 @@ namespace ZenvoVo.ComponentModel
                         var currentTime = keyTime.TimeSpan;
 
                         var frameTime = currentTime.Ticks;
-                        // The Y track grows time differently from X: t plus twice t times rate.
+                        // The time grows to t plus twice t times rate.
                         // For t = 1 s and rate 0.5, this gives 2 s.
                         frameTime = frameTime + ((long)(frameTime * overheadRate)) * 2;
                         var frameValue = (translateY as DoubleKeyFrame).Value;
@@ -129,13 +131,13 @@ namespace ZenvoVo.ComponentModel
                         frameValue = frameValue + (frameValue * overheadRate);
                         template.Append(" <SplineDoubleKeyFrame");
                         template.Append(" KeyTime=\"").Append(new TimeSpan(frameTime).ToString()).Append("\"");
-                        template.Append(" Value=\"").Append(frameValue.ToString()).Append("\" />");
+                        template.Append(" Value=\"").Append(frameValue.ToString(CultureInfo.InvariantCulture)).Append("\" />");
                         // This is a further step of frameTime times rate. From 2 s with rate 0.5
                         // it gives 3 s, where the value settles back to v.
                         frameTime = frameTime + ((long)(frameTime * overheadRate));
                         template.Append(" <SplineDoubleKeyFrame");
                         template.Append(" KeyTime=\"").Append(new TimeSpan(frameTime).ToString()).Append("\"");
-                        template.Append(" Value=\"").Append((translateY as DoubleKeyFrame).Value.ToString()).Append("\" />");
+                        template.Append(" Value=\"").Append((translateY as DoubleKeyFrame).Value.ToString(CultureInfo.InvariantCulture)).Append("\" />");
                     }
                 template.Append(" </DoubleAnimationUsingKeyFrames>");
             }

@@ -48,7 +48,9 @@ namespace ZenvoVo.ComponentModel
                 _interval = value;
                 if (IsAttached)
                 {
+                    // Stopping ends a pause too, so a running timer begins again below.
                     _timer.Stop();
+                    _isPaused = false;
                 }
                 _timer.BeginTime = value;
                 if (_isRunning)

@@ -136,6 +136,7 @@ namespace ZenvoVo.Interface
             Target.MouseEnter -= HandleMouseEnter;
             Target.MouseLeave -= HandleMouseLeave;
             Target.MouseMove -= HandleMouseMove;
+            mouseEnterWheelHepers.Remove(this);
         }
         private void OnWheelScroll(MouseWheelEventArgs args)
         {

@@ -126,15 +126,15 @@ namespace ZenvoVo.Utility
                 }
 
                 // initParams is split into pairs, e.g. "a=1, b=2" gives "a"->"1" and " b"->"2".
-                // Keys and values are not trimmed. A pair with an empty side is dropped, and a
-                // repeated key makes Add throw.
+                // Keys and values are not trimmed. A value keeps any further "=". A pair with an
+                // empty side is dropped, and a repeated key makes Add throw.
                 if (name.Equals("initParams", StringComparison.OrdinalIgnoreCase))
                 {
                     // The initParams equal: "paramName=paramValue, paramName=paramValue"
                     string[] initParams = value.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string p in initParams)
                     {
-                        string[] keyValue = p.Split(new string[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] keyValue = p.Split(new string[] { "=" }, 2, StringSplitOptions.RemoveEmptyEntries);
                         if (keyValue.Length > 1)
                         {
                             InitParams.Add(keyValue[0], keyValue[1]);

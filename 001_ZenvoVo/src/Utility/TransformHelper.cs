@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 
@@ -107,7 +108,6 @@ namespace ZenvoVo.Utility
         public static SkewTransform GetSkewTransform(this FrameworkElement targetElement)
         {
             TransformGroup transformGroup = targetElement.GetTransformGroup();
-            // When no skew is found, n ends up equal to the child count.
             int n = 0;
             foreach (Transform transform in transformGroup.Children)
             {
@@ -119,11 +119,12 @@ namespace ZenvoVo.Utility
                 }
             }
             var newSkew = new SkewTransform();
-            // Goes to index 1, after scale. With one child or none it is appended, e.g. [scale,
-            // rotate, translate] becomes [scale, skew, rotate, translate].
-            if (n > 1)
+            // Goes before the first rotate or translate, e.g. [scale, rotate, translate] becomes
+            // [scale, skew, rotate, translate]. Without either it is appended.
+            n = transformGroup.Children.IndexOf(transformGroup.Children.FirstOrDefault(t => t is RotateTransform || t is TranslateTransform));
+            if (n >= 0)
             {
-                transformGroup.Children.Insert(1, newSkew);
+                transformGroup.Children.Insert(n, newSkew);
             }
             else
             {
@@ -146,10 +147,12 @@ namespace ZenvoVo.Utility
                 }
             }
             var newrotate = new RotateTransform();
-            // Goes to index 2 when more than two children exist; otherwise it is appended.
-            if (n > 2)
+            // Goes before the first translate, so rotation applies before translation; without one
+            // it is appended.
+            n = transformGroup.Children.IndexOf(transformGroup.Children.FirstOrDefault(t => t is TranslateTransform));
+            if (n >= 0)
             {
-                transformGroup.Children.Insert(2, newrotate);
+                transformGroup.Children.Insert(n, newrotate);
             }
             else
             {

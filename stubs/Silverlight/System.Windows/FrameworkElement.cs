@@ -147,6 +147,7 @@ namespace System.Windows
         public double X { get; set; }
         public double Y { get; set; }
         public override string ToString() { return X.ToString(Globalization.CultureInfo.InvariantCulture) + "," + Y.ToString(Globalization.CultureInfo.InvariantCulture); }
+        public string ToString(IFormatProvider provider) { return X.ToString(provider) + "," + Y.ToString(provider); }
     }
 
     public struct Rect
