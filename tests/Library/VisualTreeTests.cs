@@ -26,6 +26,8 @@ namespace ZenvoVo.Tests.Library
             panel.Children.Add(first);
             panel.Children.Add(second);
             Page.Ensure();
+            TextBlock parked = new TextBlock();
+            FontManager.SetFontSource(parked, "");
 
             FontManager.SetFontSource(panel, url);
             Assert.True(Page.RunUntil(() => first.FontSource != null));
@@ -34,6 +36,7 @@ namespace ZenvoVo.Tests.Library
 
             Assert.NotNull(second.FontSource);
             Assert.Same(first.FontSource, later.FontSource);
+            Assert.Same(first.FontSource, parked.FontSource);
             Assert.Single(FontManager.Current.FontSourceDictionary.Keys, k => k == url);
         }
 

@@ -17,8 +17,9 @@ namespace ZenvoVo.Common
 
         public int GetHashCode(string obj)
         {
-            // Lowercasing keeps the hash codes of "ABC" and "abc" equal, matching Equals.
-            return obj.ToLower().GetHashCode();
+            // The ordinal ignore-case hash keeps the hash codes of "ABC" and "abc" equal, matching
+            // Equals under any culture.
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(obj);
         }
 
         #endregion

@@ -33,11 +33,11 @@ namespace Zenvovo.IsolatedStorage
                 case StorePosition.Site:
                     using (var isf = IsolatedStorageFile.GetUserStoreForApplication())
                     {
-                        // When free space is short, the quota is raised by 1 MB, e.g. 5 MB becomes
-                        // 6 MB; a refused raise shows a message and nothing is written.
+                        // When free space is short, the quota is raised by the missing space plus
+                        // 1 MB; a refused raise shows a message and nothing is written.
                         if (isf.AvailableFreeSpace < cBytes.Length)
                         {
-                            long lNewQuota = 1024 * 1024;
+                            long lNewQuota = cBytes.Length - isf.AvailableFreeSpace + 1024 * 1024;
                             if (!isf.IncreaseQuotaTo(isf.Quota + lNewQuota))
                             {
                                 MessageBox.Show("Failure!, Space of Isolated Storage is not enough!");
@@ -62,7 +62,7 @@ namespace Zenvovo.IsolatedStorage
                     {
                         if (isf.AvailableFreeSpace < cBytes.Length)
                         {
-                            long lNewQuota = 1024 * 1024;
+                            long lNewQuota = cBytes.Length - isf.AvailableFreeSpace + 1024 * 1024;
                             if (!isf.IncreaseQuotaTo(isf.Quota + lNewQuota))
                             {
                                 MessageBox.Show("Failure!, Space of Isolated Storage is not enough!");
@@ -94,7 +94,7 @@ namespace Zenvovo.IsolatedStorage
                         // written unchanged.
                         if (isf.AvailableFreeSpace < content.Length)
                         {
-                            long lNewQuota = 1024 * 1024;
+                            long lNewQuota = content.Length - isf.AvailableFreeSpace + 1024 * 1024;
                             if (!isf.IncreaseQuotaTo(isf.Quota + lNewQuota))
                             {
                                 MessageBox.Show("Failure!, Space of Isolated Storage is not enough!");
@@ -116,7 +116,7 @@ namespace Zenvovo.IsolatedStorage
                     {
                         if (isf.AvailableFreeSpace < content.Length)
                         {
-                            long lNewQuota = 1024 * 1024;
+                            long lNewQuota = content.Length - isf.AvailableFreeSpace + 1024 * 1024;
                             if (!isf.IncreaseQuotaTo(isf.Quota + lNewQuota))
                             {
                                 MessageBox.Show("Failure!, Space of Isolated Storage is not enough!");
@@ -144,7 +144,7 @@ namespace Zenvovo.IsolatedStorage
                     {
                         if (isf.AvailableFreeSpace < cBytes.Length)
                         {
-                            long lNewQuota = 1024 * 1024;
+                            long lNewQuota = cBytes.Length - isf.AvailableFreeSpace + 1024 * 1024;
                             if (!isf.IncreaseQuotaTo(isf.Quota + lNewQuota))
                             {
                                 MessageBox.Show("Failure!, Space of Isolated Storage is not enough!");
@@ -170,7 +170,7 @@ namespace Zenvovo.IsolatedStorage
                     {
                         if (isf.AvailableFreeSpace < cBytes.Length)
                         {
-                            long lNewQuota = 1024 * 1024;
+                            long lNewQuota = cBytes.Length - isf.AvailableFreeSpace + 1024 * 1024;
                             if (!isf.IncreaseQuotaTo(isf.Quota + lNewQuota))
                             {
                                 MessageBox.Show("Failure!, Space of Isolated Storage is not enough!");
@@ -200,7 +200,7 @@ namespace Zenvovo.IsolatedStorage
                     {
                         if (isf.AvailableFreeSpace < content.Length)
                         {
-                            long lNewQuota = 1024 * 1024;
+                            long lNewQuota = content.Length - isf.AvailableFreeSpace + 1024 * 1024;
                             if (!isf.IncreaseQuotaTo(isf.Quota + lNewQuota))
                             {
                                 MessageBox.Show("Failure!, Space of Isolated Storage is not enough!");
@@ -222,7 +222,7 @@ namespace Zenvovo.IsolatedStorage
                     {
                         if (isf.AvailableFreeSpace < content.Length)
                         {
-                            long lNewQuota = 1024 * 1024;
+                            long lNewQuota = content.Length - isf.AvailableFreeSpace + 1024 * 1024;
                             if (!isf.IncreaseQuotaTo(isf.Quota + lNewQuota))
                             {
                                 MessageBox.Show("Failure!, Space of Isolated Storage is not enough!");
@@ -375,12 +375,10 @@ namespace Zenvovo.IsolatedStorage
                 case StorePosition.Site:
                     using (var isf = IsolatedStorageFile.GetUserStoreForApplication())
                     {
-                        long currentQuota = isf.AvailableFreeSpace;
-                        // The product is computed in int before widening, so quotaSize of 2048 or
-                        // more overflows.
-                        long newQuota = quotaSize * 1024 * 1024;
-                        // Compared with free space plus 3 KB, not the current quota, and refused
-                        // with a message if not larger.
+                        long currentQuota = isf.Quota;
+                        long newQuota = (long)quotaSize * 1024 * 1024;
+                        // Compared with the current quota plus 3 KB, and refused with a message if
+                        // not larger.
                         if (newQuota <= currentQuota + 3 * 1024)
                         {
                             MessageBox.Show("증가할려는 싸이즈가 현재 허용된 싸이즈 보다 작거나 같습니다.");
@@ -402,8 +400,8 @@ namespace Zenvovo.IsolatedStorage
                 case StorePosition.Application:
                     using (var isf = IsolatedStorageFile.GetUserStoreForApplication())
                     {
-                        long currentQuota = isf.AvailableFreeSpace;
-                        long newQuota = quotaSize * 1024 * 1024;
+                        long currentQuota = isf.Quota;
+                        long newQuota = (long)quotaSize * 1024 * 1024;
                         if (newQuota <= currentQuota + 3 * 1024)
                         {
                             MessageBox.Show("증가할려는 싸이즈가 현재 허용된 싸이즈 보다 작거나 같습니다.");
@@ -501,7 +499,7 @@ namespace Zenvovo.IsolatedStorage
             if (directoryPath == "" || directoryPath == null)
                 strPattern = Path.GetFileName(pattern);
             else
-                strPattern = String.Format(directoryPath + "/" + pattern);
+                strPattern = String.Format("{0}/{1}", directoryPath, pattern);
 
             // get all files of the current directory
             List<string> Files = new List<string>();

@@ -102,7 +102,7 @@ namespace ZenvoVo.Utility
             set
             { 
                 // When the first default arrives, entries parked under "" are moved to the real
-                // URL. Existing entries for that URL are kept and the parked ones dropped.
+                // URL. Existing entries for that URL are kept and the parked ones join them.
                 if (_defaultFontUrl == "" && value != "")   /*if _defaultFontUrl has not been setted but now it's gonna be setted.*/
                 {
                     FontSource source = null;
@@ -121,6 +121,10 @@ namespace ZenvoVo.Utility
                         if (!_registeredObjects.ContainsKey(value))
                         {
                             _registeredObjects.Add(value, list);
+                        }
+                        else
+                        {
+                            _registeredObjects[value].AddRange(list);
                         }
                     }
                     var collection = _unsettedObjects.Where(o => o.Value.Equals("")).ToList();
@@ -263,7 +267,10 @@ namespace ZenvoVo.Utility
             else if (VisualTreeHelper.GetParent(target) == null && target is FrameworkElement) /*target has not applied template.*/
             {
                 AddUnsettedObject(fontSourceUrl, target as FrameworkElement);
-                (target as FrameworkElement).LayoutUpdated += (s, e) => { OnLayoutUpdate(target); };
+                // Each handler removes itself on the first layout pass.
+                EventHandler handler = null;
+                handler = (s, e) => { (target as FrameworkElement).LayoutUpdated -= handler; OnLayoutUpdate(target); };
+                (target as FrameworkElement).LayoutUpdated += handler;
             }
         }
 
@@ -274,9 +281,6 @@ namespace ZenvoVo.Utility
             if (_unsettedObjects.TryGetValue(target, out id))
             {
                 SetFontSourceToAllChildren(target, id);
-                // This removes a new lambda instance rather than the one added, so the original
-                // handler stays subscribed.
-                target.LayoutUpdated -= (s, e) => { OnLayoutUpdate(target); };
                 _unsettedObjects.Remove(target);
                 target = null;
             }

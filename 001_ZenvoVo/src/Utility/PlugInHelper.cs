@@ -15,6 +15,7 @@ namespace ZenvoVo.Utility
         private const string FlashMimeType = "application/x-shockwave-flash";
         private const string ClipboardFlashMovie = "clipboard.swf";
         static PlugInSize _size;
+        static HtmlElement _clipboardElement;
 
         #region Public Properties
         /// <summary>
@@ -82,8 +83,10 @@ namespace ZenvoVo.Utility
             // becomes "a+b%26c".
             string flashVar = HttpUtility.UrlEncode(text);
             HtmlElement HTMLclip = HtmlPage.Document.CreateElement("div");
-            // The div is appended before its innerHTML is set, and nothing here removes it, so
-            // each fallback call leaves one more element in the body.
+            // The div is appended before its innerHTML is set. The previous call's div is removed,
+            // so one at most stays in the body.
+            if (_clipboardElement != null) HtmlPage.Document.Body.RemoveChild(_clipboardElement);
+            _clipboardElement = HTMLclip;
             HtmlPage.Document.Body.AppendChild(HTMLclip);
             HTMLclip.SetProperty("innerHTML", "<embed src=\"" + ClipboardFlashMovie + "\" FlashVars=\"clipboard=" + flashVar + "\""
                 + " width=\"0\" height=\"0\" type=\"" + FlashMimeType + "\"></embed>");

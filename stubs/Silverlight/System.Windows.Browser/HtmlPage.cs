@@ -69,6 +69,8 @@ namespace System.Windows.Browser
 
         public void AppendChild(HtmlElement element) { Children.Add(element); }
 
+        public void RemoveChild(HtmlElement element) { Children.Remove(element); }
+
         public override object GetProperty(string name)
         {
             if (name == "tagName") return TagName;
