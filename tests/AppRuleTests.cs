@@ -41,6 +41,30 @@ namespace ZenvoVo.Tests
             Assert.DoesNotContain("eval:", string.Concat(shows));
         }
 
+        [Theory]
+        [InlineData(AppSession.Simple)]
+        [InlineData(AppSession.Mashup)]
+        public void A_failed_search_on_any_service_ends_with_a_message(string app)
+        {
+            const string search = "click btnSearch; wait 500; show; ";
+            string[] shows = AppSession.Shows(AppSession.Run(1, app, "type txtKeyword cat; select comboService 1; " + search + "select comboService 2; " + search + "select comboService 3; " + search + "select comboService 0; " + search));
+
+            Assert.Equal(4, shows.Length);
+            Assert.All(shows, show => Assert.DoesNotContain("IsEnabled=False", show));
+            Assert.Contains("txtMessage Text=\"검색에 실패했습니다.\"", shows[0]);
+        }
+
+        [Theory]
+        [InlineData(AppSession.Simple)]
+        [InlineData(AppSession.Mashup)]
+        public void A_change_of_service_ends_the_pending_search_and_its_results_stay_out(string app)
+        {
+            string[] shows = AppSession.Shows(AppSession.Run(app, "type txtKeyword cat; click btnSearch; select comboService 1; show; wait 1500; show"));
+
+            Assert.DoesNotContain("IsEnabled=False", shows[0]);
+            Assert.Equal(0, Thumbnails(shows[1]));
+        }
+
         [Fact]
         public void Mashup_opens_no_source_page_that_is_not_http()
         {

@@ -39,6 +39,12 @@ namespace ZenvoVo.Tests
 
         public static string Run(string app, string commands, params string[] flags)
         {
+            return Run(Server.Value.Port, app, commands, flags);
+        }
+
+        /// <summary>As above, with the proxy at the given port; where nothing listens, every request fails.</summary>
+        public static string Run(int proxyPort, string app, string commands, params string[] flags)
+        {
             ProcessStartInfo start = new ProcessStartInfo("dotnet")
             {
                 RedirectStandardInput = true,
@@ -49,7 +55,7 @@ namespace ZenvoVo.Tests
             start.ArgumentList.Add(Path.Combine(Root, string.Format("stubs/SilverlightHost/bin/{0}/net10.0/SilverlightHost.dll", Configuration)));
             start.ArgumentList.Add(Path.Combine(Root, string.Format(app, Configuration)));
             foreach (string flag in flags) start.ArgumentList.Add(flag);
-            start.Environment["http_proxy"] = start.Environment["HTTP_PROXY"] = "http://127.0.0.1:" + Server.Value.Port;
+            start.Environment["http_proxy"] = start.Environment["HTTP_PROXY"] = "http://127.0.0.1:" + proxyPort;
             start.Environment.Remove("no_proxy");
             start.Environment.Remove("NO_PROXY");
 

@@ -63,11 +63,12 @@ namespace LiveSearch_SimpleImageSearch.Model
         {
             if (e.Cancelled) return;
 
-            // Errors only go to debug output. No event is raised, so listeners are not told the
+            // Errors go to debug output and are reported with no photos, so listeners are told the
             // search ended.
             if (e.Error != null)
             {
                 Debug.WriteLine(e.Error.Message);
+                OnSearchImageCompleted(e.UserState.ToString(), null);
             }
             else
             {

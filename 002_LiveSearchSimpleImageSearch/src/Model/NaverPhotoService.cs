@@ -30,11 +30,11 @@ namespace LiveSearch_SimpleImageSearch.Model
 
         void wc_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            // On cancel, error or an empty body no completion event is raised, so listeners are
-            // never told the search ended.
+            // On cancel no completion event is raised. An error or an empty body is reported with
+            // no photos, so listeners are told the search ended.
             if (e.Cancelled) return;
-            if (e.Error != null) return;
-            if (string.IsNullOrEmpty(e.Result)) return;
+            if (e.Error != null) { OnSearchImageCompleted(e.UserState.ToString(), null); return; }
+            if (string.IsNullOrEmpty(e.Result)) { OnSearchImageCompleted(e.UserState.ToString(), null); return; }
 
             XDocument xdoc = XDocument.Parse(e.Result);
             if (xdoc == null) return;

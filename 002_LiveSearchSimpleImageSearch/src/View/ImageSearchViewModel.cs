@@ -181,6 +181,14 @@ namespace LiveSearch_SimpleImageSearch.View
 
         void ChangeService_Executed(object sender, ExecutedEventArgs e)
         {
+            // The old provider is unsubscribed so a request still pending there delivers nothing,
+            // and the search it held is ended.
+            if (_photoService != null)
+            {
+                _photoService.SearchImageCompleted -= _photoService_SearchImageCompleted;
+            }
+            IsSearching = false;
+
             // The parameter is unboxed to ServiceTypes, so a selected index maps in LiveSearch,
             // Flickr, Daum, Naver order. Values like -1 or 4 fall to the default provider.
             switch ((ServiceTypes)e.Parameter)
@@ -202,8 +210,6 @@ namespace LiveSearch_SimpleImageSearch.View
                     break;
             }
 
-            // Each switch creates and subscribes a new provider without unsubscribing the previous
-            // one, so a request still pending there can still deliver results.
             if (_photoService != null)
             {
                 _photoService.SearchImageCompleted += _photoService_SearchImageCompleted;
@@ -245,9 +251,9 @@ namespace LiveSearch_SimpleImageSearch.View
                 Photos.Clear();
             }
 
-            // The list is cleared before this check, so a null result for a new keyword still
-            // empties it, and IsSearching stays true.
-            if (photos == null) return;
+            // The list is cleared before this check, so a failed search (null) for a new keyword
+            // still empties it; searching ends with a message.
+            if (photos == null) { IsSearching = false; Message = "검색에 실패했습니다."; return; }
 
             foreach (Photo photo in photos)
             {
@@ -316,8 +322,7 @@ namespace LiveSearch_SimpleImageSearch.View
                 CurrentPage = 1;
             }
 
-            // Cleared only by the completion handler. If a provider raises no event, the flag
-            // stays set.
+            // Cleared by the completion handler, also on failure, or by a change of service.
             IsSearching = true;
             _photoService.SearchImageAsync(keyword, CurrentPage, PER_PAGE);
         }

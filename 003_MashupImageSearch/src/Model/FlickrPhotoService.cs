@@ -62,12 +62,13 @@ namespace MashupImageSearch.Model
         }
 
         /// <summary>
-        /// Failed, cancelled or empty responses raise no event; a missing attribute on any photo
-        /// element throws while enumerating.
+        /// Cancelled responses raise no event, failed or empty ones are reported with no photos; a
+        /// missing attribute on any photo element throws while enumerating.
         /// </summary>
         void wc_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            if (e.Cancelled || e.Error != null || string.IsNullOrEmpty(e.Result)) return;
+            if (e.Cancelled) return;
+            if (e.Error != null || string.IsNullOrEmpty(e.Result)) { OnSearchImageCompleted(e.UserState.ToString(), null); return; }
 
             var xml = XDocument.Parse(e.Result);
             if (xml == null) return;

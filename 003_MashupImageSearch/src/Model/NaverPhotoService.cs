@@ -26,12 +26,13 @@ namespace MashupImageSearch.Model
         }
 
         /// <summary>
-        /// Failed or empty responses raise no event; an item missing title, link or thumbnail
-        /// throws.
+        /// Failed or empty responses are reported with no photos; an item missing title, link or
+        /// thumbnail throws.
         /// </summary>
         void wc_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            if (e.Cancelled || e.Error != null || string.IsNullOrEmpty(e.Result)) return;
+            if (e.Cancelled) return;
+            if (e.Error != null || string.IsNullOrEmpty(e.Result)) { OnSearchImageCompleted(e.UserState.ToString(), null); return; }
 
             var xml = XDocument.Parse(e.Result);
             if (xml == null) return;

@@ -59,8 +59,8 @@ namespace MashupImageSearch.Model
         }
 
         /// <summary>
-        /// Errors are only written to debug output, so no event is raised and the caller stays in
-        /// the searching state.
+        /// Errors are written to debug output and reported with no photos, so the caller leaves the
+        /// searching state.
         /// </summary>
         void wc_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
@@ -70,6 +70,7 @@ namespace MashupImageSearch.Model
             if (e.Error != null)
             {
                 Debug.WriteLine(e.Error.Message);
+                OnSearchImageCompleted(e.UserState.ToString(), null);
             }
             else
             {

@@ -239,7 +239,7 @@ namespace MashupImageSearch.View
 
         /// <summary>
         /// The old service is unsubscribed first so results from it cannot reach this view model
-        /// after switching.
+        /// after switching, and the search it held is ended.
         /// </summary>
         void ChangeService_Executed(object sender, ZenvoVo.CommandPattern.ExecutedEventArgs e)
         {
@@ -247,6 +247,7 @@ namespace MashupImageSearch.View
             {
                 _photoService.SearchImageCompleted -= _photoService_SearchImageCompleted;
             }
+            IsSearching = false;
 
             switch ((ServiceTypes)e.Parameter)
             {                 
@@ -309,8 +310,8 @@ namespace MashupImageSearch.View
                 Photos.Clear();
             }
 
-            // A null list returns before IsSearching is reset, leaving searching switched on.
-            if (photos == null) return;
+            // A null list is a failed search: searching ends with a message.
+            if (photos == null) { IsSearching = false; Message = "검색에 실패했습니다."; return; }
             foreach (Photo photo in photos)
             {
                 // Inserting at index 0 reverses each page's order and puts newer pages above older
