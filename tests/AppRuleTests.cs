@@ -33,12 +33,15 @@ namespace ZenvoVo.Tests
         [InlineData(AppSession.Mashup)]
         public void An_empty_keyword_finds_nothing_and_Live_Search_does_not_even_ask(string app)
         {
-            string[] shows = AppSession.Shows(AppSession.Run(app, "type txtKeyword; select comboService 3; click btnSearch; wait 1000; show; select comboService 0; click btnSearch; wait 1000; show"));
+            string[] shows = AppSession.Shows(AppSession.Run(app, "type txtKeyword; select comboService 3; click btnSearch; wait 1000; show"));
+            // With every request failing, a request would show the failure message.
+            string live = AppSession.Run(1, app, "type txtKeyword; select comboService 1; select comboService 0; click btnSearch; wait 1000; show");
 
             Assert.DoesNotContain("IsEnabled=False", shows[0]);
             Assert.Equal(0, Thumbnails(shows[0]));
-            Assert.Contains("btnSearch Content=\"검색\" IsEnabled=False", shows[1]);
-            Assert.DoesNotContain("eval:", string.Concat(shows));
+            Assert.DoesNotContain("IsEnabled=False", live);
+            Assert.Contains("txtMessage Text=\"\"", live);
+            Assert.DoesNotContain("eval:", string.Concat(shows) + live);
         }
 
         [Theory]

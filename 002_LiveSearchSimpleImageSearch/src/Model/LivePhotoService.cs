@@ -19,9 +19,8 @@ namespace LiveSearch_SimpleImageSearch.Model
 
         public override void SearchImageAsync(string keyword, int page, int perPage)
         {
-            // An empty keyword returns without raising the event, so the caller's IsSearching
-            // stays set.
-            if (string.IsNullOrEmpty(keyword)) return;
+            // An empty keyword sends no request and completes at once with no photos.
+            if (string.IsNullOrEmpty(keyword)) { OnSearchImageCompleted(keyword, new List<Photo>()); return; }
             if (page < 1) throw new ArgumentOutOfRangeException("page should be bigger than 0");
 
             // The offset is 0-based, unlike the 1-based start of the other provider. Page 3 with

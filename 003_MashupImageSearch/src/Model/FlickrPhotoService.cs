@@ -45,13 +45,12 @@ namespace MashupImageSearch.Model
         }
 
         /// <summary>
-        /// An empty or null keyword sends no request, so no completed event follows and the
-        /// caller's searching flag stays set.
+        /// An empty or null keyword sends no request and completes at once with no photos.
         /// </summary>
         public override void SearchImageAsync(string keyword, int page, int perPage)
         {
             if(string.IsNullOrEmpty(keyword))
-                return;
+                { OnSearchImageCompleted(keyword, new List<Photo>()); return; }
 
             // The keyword travels as UserState so the completion handler can report which search
             // the results belong to.

@@ -17,8 +17,9 @@ namespace MashupImageSearch.Model
          
         public override void SearchImageAsync(string keyword, int page, int perPage)
         {
+            // An empty keyword sends no request and completes at once with no photos.
             if (string.IsNullOrEmpty(keyword))
-                return;
+                { OnSearchImageCompleted(keyword, new List<Photo>()); return; }
 
             // Page numbering starts at 1 because the offset is computed from page - 1.
             if (page < 1) throw new ArgumentOutOfRangeException("page should be bigger than 0");
