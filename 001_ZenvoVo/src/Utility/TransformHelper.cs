@@ -108,10 +108,8 @@ namespace ZenvoVo.Utility
         public static SkewTransform GetSkewTransform(this FrameworkElement targetElement)
         {
             TransformGroup transformGroup = targetElement.GetTransformGroup();
-            int n = 0;
             foreach (Transform transform in transformGroup.Children)
             {
-                n++;
                 if (transform is SkewTransform)
                 {
                     var skew = transform as SkewTransform;
@@ -121,7 +119,7 @@ namespace ZenvoVo.Utility
             var newSkew = new SkewTransform();
             // Goes before the first rotate or translate, e.g. [scale, rotate, translate] becomes
             // [scale, skew, rotate, translate]. Without either it is appended.
-            n = transformGroup.Children.IndexOf(transformGroup.Children.FirstOrDefault(t => t is RotateTransform || t is TranslateTransform));
+            int n = transformGroup.Children.IndexOf(transformGroup.Children.FirstOrDefault(t => t is RotateTransform || t is TranslateTransform));
             if (n >= 0)
             {
                 transformGroup.Children.Insert(n, newSkew);
@@ -136,10 +134,8 @@ namespace ZenvoVo.Utility
         public static RotateTransform GetRotateTransform(this FrameworkElement targetElement)
         {
             TransformGroup transformGroup = targetElement.GetTransformGroup();
-            int n = 0;
             foreach (Transform transform in transformGroup.Children)
             {
-                n++;
                 if (transform is RotateTransform)
                 {
                     var rotate = transform as RotateTransform;
@@ -149,7 +145,7 @@ namespace ZenvoVo.Utility
             var newrotate = new RotateTransform();
             // Goes before the first translate, so rotation applies before translation; without one
             // it is appended.
-            n = transformGroup.Children.IndexOf(transformGroup.Children.FirstOrDefault(t => t is TranslateTransform));
+            int n = transformGroup.Children.IndexOf(transformGroup.Children.FirstOrDefault(t => t is TranslateTransform));
             if (n >= 0)
             {
                 transformGroup.Children.Insert(n, newrotate);

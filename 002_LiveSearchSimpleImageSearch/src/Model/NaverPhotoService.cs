@@ -33,8 +33,7 @@ namespace LiveSearch_SimpleImageSearch.Model
             // On cancel no completion event is raised. An error or an empty body is reported with
             // no photos, so listeners are told the search ended.
             if (e.Cancelled) return;
-            if (e.Error != null) { OnSearchImageCompleted(e.UserState.ToString(), null); return; }
-            if (string.IsNullOrEmpty(e.Result)) { OnSearchImageCompleted(e.UserState.ToString(), null); return; }
+            if (e.Error != null || string.IsNullOrEmpty(e.Result)) { OnSearchImageCompleted(e.UserState.ToString(), null); return; }
 
             XDocument xdoc = XDocument.Parse(e.Result);
             if (xdoc == null) return;
