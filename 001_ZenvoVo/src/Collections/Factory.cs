@@ -56,8 +56,7 @@ namespace ZenvoVo.Collections
 
         private void MakeNewMapTile()
         {
-            var newMapTile = new T();
-            _mapTiles.Add(newMapTile);
+            _mapTiles.Add(new T());
         }
 
         /// <summary>

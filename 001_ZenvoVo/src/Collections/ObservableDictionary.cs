@@ -33,31 +33,15 @@ namespace ZenvoVo.Collections
 
         #region override INotifyCollectionChanged
 
-        public event NotifyCollectionChangedEventHandler CollectionChanged
-        {
-            // Synchronized locks the instance, so concurrent subscribe and unsubscribe calls do
-            // not lose handlers. Raising the event and the dictionary itself take no lock.
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            add => _collectionChanged += value;
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            remove => _collectionChanged -= value;
-        }
-        private NotifyCollectionChangedEventHandler _collectionChanged;
+        public event NotifyCollectionChangedEventHandler CollectionChanged;
 
-        public event NotifyCollectionChangingEventHandler CollectionChanging
-        {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            add => _collectionChanging += value;
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            remove => _collectionChanging -= value;
-        }
-        private NotifyCollectionChangingEventHandler _collectionChanging;
+        public event NotifyCollectionChangingEventHandler CollectionChanging;
 
         private void FireCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            if (_collectionChanged != null)
+            if (CollectionChanged != null)
             {
-                _collectionChanged(this, e);
+                CollectionChanged(this, e);
             }
         }
 
@@ -67,9 +51,9 @@ namespace ZenvoVo.Collections
         /// </summary>
         private bool FireCollectionChanging(NotifyCollectionChangingEventArgs e)
         {
-            if (_collectionChanging != null)
+            if (CollectionChanging != null)
             {
-                _collectionChanging(this, e);
+                CollectionChanging(this, e);
             }
             return !e.IsCanceled;
         }
@@ -153,7 +137,7 @@ namespace ZenvoVo.Collections
         /// <summary>
         /// 获取包含 Dictionary 中的键的集合
         /// </summary>
-        public System.Collections.Generic.Dictionary<TKey, TValue>.KeyCollection Keys
+        public Dictionary<TKey, TValue>.KeyCollection Keys
         {
             get { return _dic.Keys; }
         }
@@ -161,7 +145,7 @@ namespace ZenvoVo.Collections
         /// <summary>
         /// 获取包含在 Dictionary 中的值的集合
         /// </summary>
-        public System.Collections.Generic.Dictionary<TKey, TValue>.ValueCollection Values
+        public Dictionary<TKey, TValue>.ValueCollection Values
         {
             get { return _dic.Values; }
         }
@@ -254,7 +238,7 @@ namespace ZenvoVo.Collections
         /// 返回循环访问 Dictionary 的枚举数
         /// </summary>
         /// <returns></returns>
-        public System.Collections.Generic.Dictionary<TKey, TValue>.Enumerator GetEnumerator()
+        public Dictionary<TKey, TValue>.Enumerator GetEnumerator()
         {
             return _dic.GetEnumerator();
         }
@@ -468,8 +452,7 @@ namespace ZenvoVo.Collections
         }
 
         /// <summary>
-        /// Reports false even though the event accessors lock; the dictionary operations themselves
-        /// are not synchronized.
+        /// Reports false: the dictionary operations are not synchronized.
         /// </summary>
         bool ICollection.IsSynchronized
         {

@@ -53,9 +53,8 @@ namespace ZenvoVo.ComponentModel
             // appended here must form valid markup or the final load fails.
             var template = new StringBuilder();
             template.Append("<Storyboard xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\"");
-            // The Length check adds nothing beyond IsNullOrEmpty; together they mean a null or
-            // empty name never produces an x:Name attribute.
-            if (!string.IsNullOrEmpty(name) && name.Length >= 1) { template.Append(" x:Name=\"").Append(name).Append("\""); }
+            // A null or empty name never produces an x:Name attribute.
+            if (!string.IsNullOrEmpty(name)) { template.Append(" x:Name=\"").Append(name).Append("\""); }
             template.Append(">");
 
             #region Translate
@@ -77,8 +76,8 @@ namespace ZenvoVo.ComponentModel
                         template.Append(" Value=\"").Append(beginOffset.X.ToString(CultureInfo.InvariantCulture)).Append("\" />");
                     }
                     template.Append(" <SplineDoubleKeyFrame");
-                    template.Append(" KeyTime=\"").Append((translateX as DoubleKeyFrame).KeyTime.ToString()).Append("\"");
-                    template.Append(" Value=\"").Append((translateX as DoubleKeyFrame).Value.ToString(CultureInfo.InvariantCulture)).Append("\"");
+                    template.Append(" KeyTime=\"").Append(translateX.KeyTime.ToString()).Append("\"");
+                    template.Append(" Value=\"").Append(translateX.Value.ToString(CultureInfo.InvariantCulture)).Append("\"");
                     // This appends KeySpline's own ToString, while the Y branch writes the two
                     // control points separately, so the X and Y splines can serialize differently.
                     template.Append(" KeySpline=\"").Append(translateX.KeySpline).Append("\" />");
@@ -90,14 +89,14 @@ namespace ZenvoVo.ComponentModel
                         // As on the Y track: the value overshoots to v times (1 + rate) at t plus
                         // twice t times rate, and settles back to v a further step of that time
                         // times rate later. For t = 1 s, v = 100 and rate 0.5: 150 at 2 s, 100 at 3 s.
-                        long overheadTicks = (translateX as DoubleKeyFrame).KeyTime.TimeSpan.Ticks;
+                        long overheadTicks = translateX.KeyTime.TimeSpan.Ticks;
                         overheadTicks = overheadTicks + ((long)(overheadTicks * overheadRate)) * 2;
                         template.Append(" <SplineDoubleKeyFrame");
                         template.Append(" KeyTime=\"").Append(new TimeSpan(overheadTicks).ToString()).Append("\"");
-                        template.Append(" Value=\"").Append(((translateX as DoubleKeyFrame).Value + (translateX as DoubleKeyFrame).Value * overheadRate).ToString(CultureInfo.InvariantCulture)).Append("\" />");
+                        template.Append(" Value=\"").Append((translateX.Value + translateX.Value * overheadRate).ToString(CultureInfo.InvariantCulture)).Append("\" />");
                         template.Append(" <SplineDoubleKeyFrame");
                         template.Append(" KeyTime=\"").Append(new TimeSpan(overheadTicks + (long)(overheadTicks * overheadRate)).ToString()).Append("\"");
-                        template.Append(" Value=\"").Append((translateX as DoubleKeyFrame).Value.ToString(CultureInfo.InvariantCulture)).Append("\" />");
+                        template.Append(" Value=\"").Append(translateX.Value.ToString(CultureInfo.InvariantCulture)).Append("\" />");
                     }
                 template.Append(" </DoubleAnimationUsingKeyFrames>");
             }
@@ -112,20 +111,20 @@ namespace ZenvoVo.ComponentModel
                         template.Append(" Value=\"").Append(beginOffset.Y.ToString(CultureInfo.InvariantCulture)).Append("\" />");
                     }
                     template.Append(" <SplineDoubleKeyFrame");
-                    template.Append(" KeyTime=\"").Append((translateY as DoubleKeyFrame).KeyTime.ToString()).Append("\"");
-                    template.Append(" Value=\"").Append((translateY as DoubleKeyFrame).Value.ToString(CultureInfo.InvariantCulture)).Append("\"");
+                    template.Append(" KeyTime=\"").Append(translateY.KeyTime.ToString()).Append("\"");
+                    template.Append(" Value=\"").Append(translateY.Value.ToString(CultureInfo.InvariantCulture)).Append("\"");
                     template.Append(" KeySpline=\"").Append(translateY.KeySpline.ControlPoint1.ToString(CultureInfo.InvariantCulture)).Append(",").Append(translateY.KeySpline.ControlPoint2.ToString(CultureInfo.InvariantCulture)).Append("\" />");
 
                     if (overheadRate > 0)
                     {
-                        var keyTime = (translateY as DoubleKeyFrame).KeyTime;
+                        var keyTime = translateY.KeyTime;
                         var currentTime = keyTime.TimeSpan;
 
                         var frameTime = currentTime.Ticks;
                         // The time grows to t plus twice t times rate.
                         // For t = 1 s and rate 0.5, this gives 2 s.
                         frameTime = frameTime + ((long)(frameTime * overheadRate)) * 2;
-                        var frameValue = (translateY as DoubleKeyFrame).Value;
+                        var frameValue = translateY.Value;
                         // The value overshoots to v times (1 + rate). For v = 100 and rate 0.5,
                         // this gives 150.
                         frameValue = frameValue + (frameValue * overheadRate);
@@ -137,7 +136,7 @@ namespace ZenvoVo.ComponentModel
                         frameTime = frameTime + ((long)(frameTime * overheadRate));
                         template.Append(" <SplineDoubleKeyFrame");
                         template.Append(" KeyTime=\"").Append(new TimeSpan(frameTime).ToString()).Append("\"");
-                        template.Append(" Value=\"").Append((translateY as DoubleKeyFrame).Value.ToString(CultureInfo.InvariantCulture)).Append("\" />");
+                        template.Append(" Value=\"").Append(translateY.Value.ToString(CultureInfo.InvariantCulture)).Append("\" />");
                     }
                 template.Append(" </DoubleAnimationUsingKeyFrames>");
             }
@@ -146,8 +145,7 @@ namespace ZenvoVo.ComponentModel
 
             // A markup error throws from XamlReader.Load. A successful load that is not a
             // Storyboard returns null through the as-cast.
-            var story = XamlReader.Load(template.ToString()) as Storyboard;
-            return story;
+            return XamlReader.Load(template.ToString()) as Storyboard;
         }
     }
 }

@@ -140,12 +140,7 @@ namespace ZenvoVo.Controls
                 PropertyInfo property = element.GetType().GetProperty(attribute.Name);
                 // Uses only the first ContentPropertyAttribute found, including inherited ones.
                 if (property == null) return null;
-                object element2;
-                element2 = property.GetValue(element, null);
-                if (element2 is DependencyObject)
-                {
-                    return element2 as DependencyObject;
-                }
+                return property.GetValue(element, null) as DependencyObject;
             }
 
             return null;
@@ -260,9 +255,7 @@ namespace ZenvoVo.Controls
                 for (int i = 0; i < count; i++)
                 {
                     DependencyObject child = VisualTreeHelper.GetChild(element, i);
-                    // GetChild is called a second time here rather than reusing the child from the
-                    // line above; both calls return the same element.
-                    if (Traversal(VisualTreeHelper.GetChild(element, i), callback, depth, userState)) return true;
+                    if (Traversal(child, callback, depth, userState)) return true;
                 }
 
                 // 逻辑的可视树 ===> 对于一个Visual元素来说，多种结构是同时存在的

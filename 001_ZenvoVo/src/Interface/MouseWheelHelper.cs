@@ -76,7 +76,7 @@ namespace ZenvoVo.Interface
         /// Created by the static initializer, so the plug-in events are attached once, on first use
         /// of the class.
         /// </summary>
-        static MouseWheelHelper.Worker worker = new MouseWheelHelper.Worker();
+        static Worker worker = new Worker();
 
         public static bool IsFocusMode { get; set; }
 
@@ -91,13 +91,13 @@ namespace ZenvoVo.Interface
         /// </summary>
         private static void _Moved(object sender, MouseWheelEventArgs args)
         {
-            if (mouseEnterWheelHepers.Count == 0)
+            if (mouseEnterWheelHelpers.Count == 0)
                 return;
 
             if (IsFocusMode)
                 return;    
             
-            MouseWheelHelper helper = mouseEnterWheelHepers[mouseEnterWheelHepers.Count - 1];
+            MouseWheelHelper helper = mouseEnterWheelHelpers[mouseEnterWheelHelpers.Count - 1];
             args.SetLastMouseEventArgs(helper._latestMouseEventArgs);
             helper.OnWheelScroll(args);
         }
@@ -136,7 +136,7 @@ namespace ZenvoVo.Interface
             Target.MouseEnter -= HandleMouseEnter;
             Target.MouseLeave -= HandleMouseLeave;
             Target.MouseMove -= HandleMouseMove;
-            mouseEnterWheelHepers.Remove(this);
+            mouseEnterWheelHelpers.Remove(this);
         }
         private void OnWheelScroll(MouseWheelEventArgs args)
         {
@@ -144,30 +144,27 @@ namespace ZenvoVo.Interface
             {
                 WheelScroll(this, args);
             }
-            return;
         }
 
-        private static List<MouseWheelHelper> mouseEnterWheelHepers = new List<MouseWheelHelper>();
+        private static List<MouseWheelHelper> mouseEnterWheelHelpers = new List<MouseWheelHelper>();
         private bool _isMouseOver;
         private void HandleMouseEnter(object sender, MouseEventArgs e)
         {
             _latestMouseEventArgs = e;
-            if (mouseEnterWheelHepers.Contains(this) == false)
+            if (mouseEnterWheelHelpers.Contains(this) == false)
             {
-                mouseEnterWheelHepers.Add(this);
+                mouseEnterWheelHelpers.Add(this);
             }
-            return;
         }
 
         MouseEventArgs _latestMouseEventArgs;
         private void HandleMouseLeave(object sender, MouseEventArgs e)
         {
             _latestMouseEventArgs = e;
-            if (mouseEnterWheelHepers.Contains(this))
+            if (mouseEnterWheelHelpers.Contains(this))
             {
-                mouseEnterWheelHepers.Remove(this);
+                mouseEnterWheelHelpers.Remove(this);
             }
-            return;
         }
         /// <summary>
         /// Move also registers the helper, so one that missed MouseEnter still joins. The Contains
@@ -176,11 +173,10 @@ namespace ZenvoVo.Interface
         private void HandleMouseMove(object sender, MouseEventArgs e)
         {
             _latestMouseEventArgs = e;
-            if (mouseEnterWheelHepers.Contains(this) == false)
+            if (mouseEnterWheelHelpers.Contains(this) == false)
             {
-                mouseEnterWheelHepers.Add(this);
+                mouseEnterWheelHelpers.Add(this);
             }
-            return;
         }
     }
 }

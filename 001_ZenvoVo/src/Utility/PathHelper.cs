@@ -26,16 +26,7 @@ namespace ZenvoVo.Utility
             {
                 return null;
             }
-            PathFigureCollection pathFigures = path.Figures;
-            if (pathFigures.Count == 0)
-            {
-                return null;
-            }
-            else
-            {
-                return pathFigures[0];
-            }
-            
+            return path.Figures[0];
         }
 
         /// <summary>

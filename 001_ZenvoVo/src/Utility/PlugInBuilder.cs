@@ -143,7 +143,7 @@ namespace ZenvoVo.Utility
                 }
                 else if (AllowParamNames.ContainsKey(name))
                 {
-                    Params.Add(name.ToString(), value.ToString());
+                    Params.Add(name, value);
                 }
             }
         }

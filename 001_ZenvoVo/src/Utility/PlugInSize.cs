@@ -65,7 +65,7 @@ namespace ZenvoVo.Utility
             }
             else if (length.IsStar)
             {
-                lenInHtml = string.Format("{0}%", Convert.ToInt32(length.Value * 100).ToString());
+                lenInHtml = string.Format("{0}%", Convert.ToInt32(length.Value * 100));
             }
             else
             {

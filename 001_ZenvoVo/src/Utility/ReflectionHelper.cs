@@ -171,7 +171,7 @@ namespace ZenvoVo.Utility
         {
             // Property names come from propertySourceType, and each one is then looked up by name
             // on both objects. Null source values never overwrite the target.
-            IEnumerable<PropertyInfo> properties = propertySourceType.GetProperties().Where(p => p.CanWrite.Equals(true));
+            IEnumerable<PropertyInfo> properties = propertySourceType.GetProperties().Where(p => p.CanWrite);
             foreach (PropertyInfo property in properties)
             {
                 PropertyInfo sourcePI = source.GetType().GetProperty(property.Name);

@@ -94,8 +94,7 @@ namespace ZenvoVo.Utility
             {
                 if (transform is ScaleTransform)
                 {
-                    var scale = transform as ScaleTransform;
-                    return scale;
+                    return transform as ScaleTransform;
                 }
             }
 
@@ -112,8 +111,7 @@ namespace ZenvoVo.Utility
             {
                 if (transform is SkewTransform)
                 {
-                    var skew = transform as SkewTransform;
-                    return skew;
+                    return transform as SkewTransform;
                 }
             }
             var newSkew = new SkewTransform();
@@ -138,8 +136,7 @@ namespace ZenvoVo.Utility
             {
                 if (transform is RotateTransform)
                 {
-                    var rotate = transform as RotateTransform;
-                    return rotate;
+                    return transform as RotateTransform;
                 }
             }
             var newrotate = new RotateTransform();
@@ -166,8 +163,7 @@ namespace ZenvoVo.Utility
                 n++;
                 if (transform is TranslateTransform)
                 {
-                    var translate = transform as TranslateTransform;
-                    return translate;
+                    return transform as TranslateTransform;
                 }
             }
             var newtranslate = new TranslateTransform();

@@ -19,8 +19,7 @@ namespace ZenvoVo.XmlSerializer
         /// <returns></returns>
         public static T Deserialize<T>(this XElement xe)
         {
-            var type = typeof(T);
-            return (T)Deserialize(xe, type);
+            return (T)Deserialize(xe, typeof(T));
         }
 
         /// <summary>

@@ -87,8 +87,7 @@ namespace ZenvoVo.XmlSerializer
             // Without an explicit name, the element is named from the runtime type, not from the
             // declared member type.
             if (string.IsNullOrEmpty(elementName)) elementName = GetXElementName(target.GetType());
-            XElement xe = new XElement(elementName, GetContents(target));
-            return xe;
+            return new XElement(elementName, GetContents(target));
         }
 
         /// <summary>
@@ -216,7 +215,7 @@ namespace ZenvoVo.XmlSerializer
 
         /// <summary>
         /// PropertyInfo에 대한 Get메서드를 구합니다.
-        /// 캐시 Dictionary에 있는 경우 Dictionoary를 참조합니다.
+        /// 캐시 Dictionary에 있는 경우 Dictionary를 참조합니다.
         /// </summary>
         /// <param name="pi"></param>
         /// <returns></returns>

@@ -37,7 +37,7 @@ namespace ZenvoVo.ComponentModel.Utility
         public static List<string> GetResourceKey(XElement xe)
         {
             var strList = new List<string>();
-            IEnumerable<XElement> xess = null;
+            IEnumerable<XElement> entries = null;
 
             // Only an Application root or a ResourceDictionary root is scanned. Any other root
             // gives an empty list.
@@ -46,23 +46,22 @@ namespace ZenvoVo.ComponentModel.Utility
                 case "Application":
                     // Only the direct children of Application.Resources are read. Entries nested
                     // inside merged dictionaries are not listed.
-                    xess = xe.Descendants("{http://schemas.microsoft.com/winfx/2006/xaml/presentation}Application.Resources").Elements();
+                    entries = xe.Descendants("{http://schemas.microsoft.com/winfx/2006/xaml/presentation}Application.Resources").Elements();
                     break;
                 case "ResourceDictionary":
-                    xess = xe.Elements();
+                    entries = xe.Elements();
                     break;
             }
 
-            if (xess != null)
+            if (entries != null)
             {
-                foreach (var xes in xess)
+                foreach (var entry in entries)
                 {
                     // Only the XAML-namespace x:Key attribute counts. Elements keyed by x:Name or
                     // without a key are skipped.
-                    var keyObj = (string)xes.Attribute("{http://schemas.microsoft.com/winfx/2006/xaml}Key");
-                    if (keyObj != null)
+                    var key = (string)entry.Attribute("{http://schemas.microsoft.com/winfx/2006/xaml}Key");
+                    if (key != null)
                     {
-                        string key = keyObj as string;
                         if (!strList.Contains(key))
                         {
                             strList.Add(key);
