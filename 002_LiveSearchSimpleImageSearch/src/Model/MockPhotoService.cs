@@ -37,11 +37,10 @@ namespace LiveSearch_SimpleImageSearch.Model
             list.Add(new Photo { ThumbnailUrl = "http://imgnews.naver.com/image/thumb120/015/2009/01/16/2036516.jpg" });
             list.Add(new Photo { ThumbnailUrl = "http://imgnews.naver.com/image/thumb120/144/2009/01/16/86372.jpg" });
             list.Add(new Photo { ThumbnailUrl = "http://imgnews.naver.com/image/thumb120/079/2009/01/16/2024454.jpg" });
-            var photos = list;
 
             // The reported keyword is this fixed string, not the argument, so the view model
             // compares LastKeyword against this constant.
-            OnSearchImageCompleted("테스트", photos);
+            OnSearchImageCompleted("테스트", list);
         }
     }
 }

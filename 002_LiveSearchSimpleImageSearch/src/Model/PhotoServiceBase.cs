@@ -12,12 +12,7 @@ namespace LiveSearch_SimpleImageSearch.Model
 
         public abstract void SearchImageAsync(string keyword, int page, int perPage);
 
-        private event PhotoSearchEventHandler searchImageCompleted;
-        public event PhotoSearchEventHandler SearchImageCompleted
-        {
-            add { searchImageCompleted += value; }
-            remove { searchImageCompleted -= value; }
-        }
+        public event PhotoSearchEventHandler SearchImageCompleted;
 
         #endregion
 
@@ -27,8 +22,8 @@ namespace LiveSearch_SimpleImageSearch.Model
         /// </summary>
         public void OnSearchImageCompleted(string keyword, List<Photo> photos)
         {
-            if (searchImageCompleted != null)
-                searchImageCompleted(keyword, photos);
+            if (SearchImageCompleted != null)
+                SearchImageCompleted(keyword, photos);
         }
     }
 }

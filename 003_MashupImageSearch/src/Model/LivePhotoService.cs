@@ -45,7 +45,7 @@ namespace MashupImageSearch.Model
 
             XNamespace mms = "http://schemas.microsoft.com/LiveSearch/2008/04/XML/multimedia";
 
-            var resulsts = from thumb in xmlDoc.Descendants(mms + "ImageResult")
+            var results = from thumb in xmlDoc.Descendants(mms + "ImageResult")
                            where thumb.Element(mms + "Thumbnail").Element(mms + "ContentType").Value == "image/jpeg"
                            || thumb.Element(mms + "Thumbnail").Element(mms + "ContentType").Value == "image/png"
                            select new Photo()
@@ -56,7 +56,7 @@ namespace MashupImageSearch.Model
                                ThumbnailUrl = thumb.Element(mms + "Thumbnail").Element(mms + "Url").Value                               
                            };
 
-            return resulsts.ToList();
+            return results.ToList();
         }
 
         /// <summary>

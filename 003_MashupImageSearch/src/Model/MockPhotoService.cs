@@ -13,8 +13,6 @@ namespace MashupImageSearch.Model
         public override void SearchImageAsync(string keyword, int page, int perPage)
         {
 
-            List<Photo> photos;
-
             List<Photo> list = new List<Photo>();
             // Seven fixed thumbnail URLs are added three times, the last pass stopping after four:
             // 7 + 7 + 4 = 18 items, with repeats.
@@ -39,9 +37,8 @@ namespace MashupImageSearch.Model
             list.Add(new Photo() { ThumbnailUrl = "http://imgnews.naver.com/image/thumb120/144/2009/01/16/86372.jpg" });
             list.Add(new Photo() { ThumbnailUrl = "http://imgnews.naver.com/image/thumb120/079/2009/01/16/2024454.jpg" });
 
-            photos = list;
             // The keyword reported back is a fixed label, not the keyword that was passed in.
-            OnSearchImageCompleted("테스트", photos);
+            OnSearchImageCompleted("테스트", list);
             
         }
     }
