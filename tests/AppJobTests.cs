@@ -18,7 +18,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
-        public void A1_the_host_starts_the_app_and_its_view_selects_the_first_service(string app)
+        public void The_host_starts_the_app_and_its_view_selects_the_first_service(string app)
         {
             string output = AppSession.Run(app, "show");
 
@@ -30,7 +30,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
-        public void A2_a_search_fills_the_photos_from_the_chosen_service_and_disables_search_until_they_arrive(string app)
+        public void A_search_fills_the_photos_from_the_chosen_service_and_disables_search_until_they_arrive(string app)
         {
             string output = AppSession.Run(app, "type txtKeyword cat; click btnSearch; show; wait 1500; show");
             string[] shows = AppSession.Shows(output);
@@ -45,7 +45,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
-        public void A3_the_same_keyword_adds_the_next_page_and_a_new_keyword_replaces_the_photos(string app)
+        public void The_same_keyword_adds_the_next_page_and_a_new_keyword_replaces_the_photos(string app)
         {
             string output = AppSession.Run(app, Search + "click btnSearch; wait 1500; show; type txtKeyword dog; click btnSearch; wait 1500; show");
             string[] shows = AppSession.Shows(output);
@@ -58,7 +58,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
-        public void A4_L1_the_combo_raises_ChangeService_through_the_register_and_its_index_picks_the_service(string app)
+        public void The_combo_raises_ChangeService_through_the_register_and_its_index_picks_the_service(string app)
         {
             string output = AppSession.Run(app, Search + "select comboService 1; " + Search + "show; select comboService 2; " + Search + "show; select comboService 3; " + Search + "show");
             string[] shows = AppSession.Shows(output).Select(AppSession.Thumbnails).ToArray();
@@ -74,7 +74,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
-        public void A5_a_thumbnail_shows_the_large_image_with_its_download_progress(string app)
+        public void A_thumbnail_shows_the_large_image_with_its_download_progress(string app)
         {
             string output = AppSession.Run(app, Search + "click photoStack 0 btnThumb; wait 400; show; wait 2000; show");
             string[] shows = AppSession.Shows(output);
@@ -91,7 +91,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
-        public void A6_a_source_link_and_the_original_image_open_in_a_new_window(string app)
+        public void A_source_link_and_the_original_image_open_in_a_new_window(string app)
         {
             string output = AppSession.Run(app, Search + "click photoStack 1 lnkSource; click photoStack 1 btnThumb; click btnOriginal");
 
@@ -102,7 +102,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple, "--no-html-access")]
         [InlineData(AppSession.Mashup, "--designer")]
-        public void A7_a_thumbnail_that_cannot_load_sets_the_message(string app, string designMode)
+        public void A_thumbnail_that_cannot_load_sets_the_message(string app, string designMode)
         {
             string output = AppSession.Run(app, "wait 1500; show", designMode);
 
@@ -112,7 +112,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
-        public void A8_the_wheel_over_the_thumbnails_scrolls_30_a_notch_within_bounds(string app)
+        public void The_wheel_over_the_thumbnails_scrolls_30_a_notch_within_bounds(string app)
         {
             string output = AppSession.Run(app, Search + "wheel svImages -2; show; wheel svImages -100; show; wheel svImages 100; show");
             string[] shows = AppSession.Shows(output);
@@ -125,7 +125,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple)]
         [InlineData(AppSession.Mashup)]
-        public void A9_an_unhandled_error_is_reported_to_the_page(string app)
+        public void An_unhandled_error_is_reported_to_the_page(string app)
         {
             string output = AppSession.Run(app, "select comboService -1; show");
 
@@ -137,7 +137,7 @@ namespace ZenvoVo.Tests
         [Theory]
         [InlineData(AppSession.Simple, "--no-html-access")]
         [InlineData(AppSession.Mashup, "--designer")]
-        public void A10_design_mode_shows_sample_data_from_a_one_shot_timer(string app, string designMode)
+        public void Design_mode_shows_sample_data_from_a_one_shot_timer(string app, string designMode)
         {
             string output = AppSession.Run(app, "wait 1000; show", designMode);
 

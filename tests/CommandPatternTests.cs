@@ -20,13 +20,13 @@ namespace ZenvoVo.Tests
         [Fact]
         public void A_button_runs_the_command_of_its_name_with_its_parameter_and_a_new_command_replaces_the_old()
         {
-            List<object> first = Listen(new Command("L1.Click"));
+            List<object> first = Listen(new Command("CommandPatternTests.Click"));
             Button button = new Button();
-            CommandService.SetCommand(button, "L1.Click");
+            CommandService.SetCommand(button, "CommandPatternTests.Click");
             CommandService.SetCommandParameter(button, "cat");
             button.PerformClick();
 
-            List<object> second = Listen(new Command("L1.Click"));
+            List<object> second = Listen(new Command("CommandPatternTests.Click"));
             button.PerformClick();
 
             Assert.Equal(new object[] { "cat" }, first);
@@ -36,10 +36,10 @@ namespace ZenvoVo.Tests
         [Fact]
         public void A_subscription_added_after_the_element_got_its_command_reaches_it_and_passes_a_null_parameter_on()
         {
-            List<object> received = Listen(new Command("L1.Select"));
+            List<object> received = Listen(new Command("CommandPatternTests.Select"));
             SubscribedComboBox combo = new SubscribedComboBox();
             combo.Items.Add(new TextBlock());
-            CommandService.SetCommand(combo, "L1.Select");
+            CommandService.SetCommand(combo, "CommandPatternTests.Select");
 
             CommandSubscription.CommandSubscriptions.Add(new CommandSubscription
             {

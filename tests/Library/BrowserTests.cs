@@ -13,7 +13,7 @@ namespace ZenvoVo.Tests.Library
     public class BrowserTests
     {
         [Fact]
-        public void L16_the_object_tag_of_the_host_page_with_its_init_params_split_and_the_prompt_without_params_or_comments()
+        public void The_object_tag_of_the_host_page_with_its_init_params_split_and_the_prompt_without_params_or_comments()
         {
             Page.Ensure();
             PlugInBuilder builder = new PlugInBuilder();
@@ -41,7 +41,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L16_the_plug_in_size_in_grid_lengths_and_the_clipboard()
+        public void The_plug_in_size_in_grid_lengths_and_the_clipboard()
         {
             Page.Ensure();
             PlugInSize size = PlugInHelper.Size;
@@ -59,7 +59,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L17_the_browser_wheel_reaches_the_element_under_the_pointer()
+        public void The_browser_wheel_reaches_the_element_under_the_pointer()
         {
             Page.Ensure();
             Grid element = new Grid();

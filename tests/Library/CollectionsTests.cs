@@ -14,7 +14,7 @@ namespace ZenvoVo.Tests.Library
         public class Tile { }
 
         [Fact]
-        public void L5_a_change_can_be_vetoed_before_it_happens_and_is_announced_after()
+        public void A_change_can_be_vetoed_before_it_happens_and_is_announced_after()
         {
             ObservableDictionary<string, int> dictionary = new ObservableDictionary<string, int>();
             List<string> events = new List<string>();
@@ -59,7 +59,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L6_added_items_come_in_by_the_buffer_on_the_timer()
+        public void Added_items_come_in_by_the_buffer_on_the_timer()
         {
             SmoothAddObservableCollection<int> collection = new SmoothAddObservableCollection<int> { BufferCount = 2, TimeDelay = TimeSpan.FromMilliseconds(20) };
             foreach (int i in Enumerable.Range(1, 5)) collection.Add(i);
@@ -85,7 +85,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L7_a_returned_object_is_lent_again_and_an_empty_pool_makes_more()
+        public void A_returned_object_is_lent_again_and_an_empty_pool_makes_more()
         {
             Factory<Tile> pool = Factory<Tile>.Current;
             Tile first = pool.BorrowMapTile();
@@ -99,7 +99,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L26_keys_compare_without_regard_to_case()
+        public void Keys_compare_without_regard_to_case()
         {
             Dictionary<string, int> dictionary = new Dictionary<string, int>(new GeneralStringEqualityComparer()) { { "InitParams", 1 } };
 

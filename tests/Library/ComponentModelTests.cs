@@ -28,7 +28,7 @@ namespace ZenvoVo.Tests.Library
     public class ComponentModelTests
     {
         [Fact]
-        public void L3_a_section_is_filled_from_SilverlightConfig_xml_and_the_init_parameters()
+        public void A_section_is_filled_from_SilverlightConfig_xml_and_the_init_parameters()
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             File.WriteAllText(file, "<configuration><ThemeSection><Color>Orange</Color></ThemeSection></configuration>");
@@ -59,7 +59,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L4_the_keys_of_a_XAML_resource_dictionary_and_a_repeated_key_refused()
+        public void The_keys_of_a_XAML_resource_dictionary_and_a_repeated_key_refused()
         {
             const string ns = "xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\"";
             XElement app = XElement.Parse("<Application " + ns + "><Application.Resources><SolidColorBrush x:Key=\"Accent\"/><Style x:Name=\"Plain\"/><Storyboard x:Key=\"Fade\"/></Application.Resources></Application>");
@@ -71,7 +71,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L21_only_the_last_action_runs_after_the_quiet_delay()
+        public void Only_the_last_action_runs_after_the_quiet_delay()
         {
             List<string> ran = new List<string>();
             DelayInvoker invoker = new DelayInvoker(TimeSpan.FromMilliseconds(50));
@@ -84,7 +84,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L22_the_storyboard_timer_ticks_until_paused_and_needs_an_element()
+        public void The_storyboard_timer_ticks_until_paused_and_needs_an_element()
         {
             StoryboardTimer timer = new StoryboardTimer(new Grid()) { Interval = TimeSpan.FromMilliseconds(20) };
             int ticks = 0;
@@ -103,7 +103,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L23_the_game_loop_updates_each_frame_with_the_elapsed_time_until_detached()
+        public void The_game_loop_updates_each_frame_with_the_elapsed_time_until_detached()
         {
             List<TimeSpan> frames = new List<TimeSpan>();
             UpdateDelegate update = elapsed => frames.Add(elapsed);
@@ -119,7 +119,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L24_a_translate_storyboard_is_made_from_key_frames()
+        public void A_translate_storyboard_is_made_from_key_frames()
         {
             SplineDoubleKeyFrame x = new SplineDoubleKeyFrame { KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(1)), Value = 100 };
             SplineDoubleKeyFrame y = new SplineDoubleKeyFrame { KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(1)), Value = 40.5 };

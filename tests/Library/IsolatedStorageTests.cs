@@ -7,7 +7,7 @@ namespace ZenvoVo.Tests.Library
     public class IsolatedStorageTests
     {
         [Fact]
-        public void L8_a_file_is_saved_appended_loaded_listed_and_deleted()
+        public void A_file_is_saved_appended_loaded_listed_and_deleted()
         {
             using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
             {

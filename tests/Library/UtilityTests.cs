@@ -19,7 +19,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L9_a_clone_copies_values_and_deep_copies_objects()
+        public void A_clone_copies_values_and_deep_copies_objects()
         {
             Owner source = new Owner { Name = "minji", Age = 7, Friend = new Owner { Name = "joon", Age = 9 } };
 
@@ -35,7 +35,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L10_a_URL_is_parsed_decoded_and_built_again_encoded()
+        public void A_URL_is_parsed_decoded_and_built_again_encoded()
         {
             QueryStringHelper query = new QueryStringHelper("http://example.org/search?q=black%20cat&page=2&flag");
 
@@ -57,7 +57,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L11_the_path_and_the_file_name_of_a_URL_or_a_path()
+        public void The_path_and_the_file_name_of_a_URL_or_a_path()
         {
             Assert.Equal("http://example.org/images", IOPathHelper.GetPathOnly("http://example.org/images/cat.jpg"));
             Assert.Equal(@"C:\images", IOPathHelper.GetPathOnly(@"C:\images\cat.jpg"));
@@ -67,7 +67,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L12_text_becomes_a_color_and_a_brush()
+        public void Text_becomes_a_color_and_a_brush()
         {
             Assert.Equal(Color.FromArgb(255, 255, 128, 0), "#FF8000".ToColor());
             Assert.Equal(Color.FromArgb(128, 255, 0, 0), " 80FF0000".ToColor());
@@ -83,7 +83,7 @@ namespace ZenvoVo.Tests.Library
         [InlineData(10, 90, 30, 20, 10, 80)]
         [InlineData(50, 40, 150, 20, 0, 40)]
         [InlineData(-50, 40, 150, 20, -50, 40)]
-        public void L13_a_rect_is_moved_inside_the_screen(double x, double y, double width, double height, double alignedX, double alignedY)
+        public void A_rect_is_moved_inside_the_screen(double x, double y, double width, double height, double alignedX, double alignedY)
         {
             Rect aligned = new Rect(x, y, width, height).AlignInScreen(new Rect(0, 0, 100, 100));
 
@@ -92,7 +92,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L14_a_polygon_clip_is_made_and_moved()
+        public void A_polygon_clip_is_made_and_moved()
         {
             TextBlock element = new TextBlock();
 
@@ -108,7 +108,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L15_the_transform_group_is_kept_in_order_and_the_origin_moves_without_a_jump()
+        public void The_transform_group_is_kept_in_order_and_the_origin_moves_without_a_jump()
         {
             RotateTransform rotate = new RotateTransform();
             TextBlock element = new TextBlock { Width = 100, Height = 50, RenderTransform = rotate };
@@ -133,7 +133,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L25_the_test_host_is_no_design_tool()
+        public void The_test_host_is_no_design_tool()
         {
             Assert.False(Runtime.IsBlend);
         }

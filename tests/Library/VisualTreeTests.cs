@@ -15,7 +15,7 @@ namespace ZenvoVo.Tests.Library
     public class VisualTreeTests
     {
         [Fact]
-        public void L18_a_font_is_downloaded_once_and_applied_to_the_text_elements()
+        public void A_font_is_downloaded_once_and_applied_to_the_text_elements()
         {
             string font = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ttf");
             File.WriteAllBytes(font, new byte[] { 0, 1, 0, 0 });
@@ -41,7 +41,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L19_the_traversal_visits_every_element_by_depth_and_stops_when_handled()
+        public void The_traversal_visits_every_element_by_depth_and_stops_when_handled()
         {
             StackPanel inner = new StackPanel();
             inner.Children.Add(new TextBlock());
@@ -77,7 +77,7 @@ namespace ZenvoVo.Tests.Library
         }
 
         [Fact]
-        public void L20_the_root_panel_and_whether_an_element_is_in_the_visual_tree()
+        public void The_root_panel_and_whether_an_element_is_in_the_visual_tree()
         {
             Page.Ensure();
             Grid layoutRoot = new Grid();

@@ -65,7 +65,7 @@ namespace ZenvoVo.Tests.Library
         private static XElement Parse(string xml) { return XElement.Parse(xml.TrimStart('\uFEFF')); }
 
         [Fact]
-        public void L2_an_object_goes_to_XML_and_back()
+        public void An_object_goes_to_XML_and_back()
         {
             Zoo zoo = new Zoo { City = "Seoul", Mood = Mood.Happy, Secret = "key", Animals = new List<Animal> { new Animal { Name = "Nabi" }, new Dog { Name = "Rex", Age = 3 } } };
 
