@@ -60,7 +60,7 @@ namespace ZenvoVo.Utility
             {
                 return false;
             }
-            ScriptObject clipboardData = (ScriptObject)((ScriptObject)HtmlPage.Window).GetProperty("clipboardData");
+            ScriptObject clipboardData = (ScriptObject)HtmlPage.Window.GetProperty("clipboardData");
             if (clipboardData != null)
             {
                 return (bool)clipboardData.Invoke("setData", "text", text);
@@ -104,7 +104,7 @@ namespace ZenvoVo.Utility
                 return "";
             }
             string text = string.Empty;
-            ScriptObject clipboardData = (ScriptObject)((ScriptObject)HtmlPage.Window).GetProperty("clipboardData");
+            ScriptObject clipboardData = (ScriptObject)HtmlPage.Window.GetProperty("clipboardData");
             if (clipboardData != null)
             {
                 text = (string)clipboardData.Invoke("getData", "text");
